@@ -1,0 +1,116 @@
+namespace ETModel.Encore
+{
+    using UniRx.Async;
+    using ETModel.Common;
+    using ETModel.Rensato;
+    using System.Collections.Generic;
+    using System.Linq;
+    using UnityEngine;
+    /// <summary>
+    /// Keeps the most recent failed-run paths and shows one pooled ghost per path when a new run
+    /// starts.
+    /// </summary>
+    public class EnocreRecordDataMgrComp : MonoMgr<EnocreRecordDataMgrComp>
+    {
+        public List<EncoreRecordData> dtArr;
+        public List<EncoreSub_RecordMove> recordEncoreArr;
+        public int curLevel => Game.SingletonMgrComp.m_playerDt.currentLevel;
+        private UniAsyncObjectPool<EncoreSub_RecordMove> p;
+        public EnocreRecordDataMgrComp()
+        {
+            Game.delegateMgr.Sub<AllDelegate.GameEnd>(this, OnGameEnd);
+            Game.delegateMgr.Sub<AllDelegate.GameMainMenu>(this, OnMainMenu);
+            Game.delegateMgr.Sub<AllDelegate.GameStartNew>(this, OnGameStart);
+            p = new UniAsyncObjectPool<EncoreSub_RecordMove>(facotry, false, Rent, Return);
+            recordEncoreArr = new List<EncoreSub_RecordMove>();
+            // A field is always null inside the constructor, so this always creates an empty list.
+            dtArr = dtArr ?? new List<EncoreRecordData>();
+        }
+
+        private void Return(EncoreSub_RecordMove obj)
+        {
+            // Pooled ghosts are parked far off-screen, and their parent object is switched off,
+            // while idle.
+            obj.transform.position = Vector3.one * -999f;
+            obj.transform.parent.gameObject.SetActive(false);
+        }
+
+        private void Rent(EncoreSub_RecordMove obj)
+        {
+            obj.transform.position = Vector3.one * -999f;
+            obj.transform.parent.gameObject.SetActive(true);
+        }
+
+        private async UniRx.Async.UniTask<EncoreSub_RecordMove> facotry()
+        {
+            var p1 = UnityEngine.Resources.LoadAsync<UnityEngine.GameObject>("EncoreRecordPrefab");
+            var p2 = await p1.ToTask<UnityEngine.GameObject>();
+            var p3 = Instantiate(p2);
+            var p4 = p3.GetComponentInChildren<EncoreSub_RecordMove>();
+            return p4;
+        }
+
+        private void OnGameEnd(AllDelegate.GameEnd obj)
+        {
+
+        }
+
+        private void OnMainMenu(AllDelegate.GameMainMenu obj)
+        {
+            // In the isObs mode the list is cleared without returning the ghosts to the pool.
+            if (LevelTestHelper.instance.isObs)
+            {
+                recordEncoreArr.Clear();
+                return;
+            }
+            foreach (EncoreSub_RecordMove a in recordEncoreArr)
+            {
+                if (a.pool != null)
+                {
+                    a.ReturnSelf();
+                    p.Return(a);
+                }
+            }
+            recordEncoreArr.Clear();
+        }
+
+        private async UniRx.Async.UniTask OnGameStart(AllDelegate.GameStartNew obj)
+        {
+            // Waits one frame so other handlers of the same start event run first, including the
+            // recorder adding the run that just failed.
+            await UniRx.Async.UniTask.Yield();
+            foreach (EncoreSub_RecordMove a in recordEncoreArr)
+            {
+                a?.ReturnSelf();
+                p.Return(a);
+            }
+            recordEncoreArr.Clear();
+            for (int i = 0; i < dtArr.Count; i++)
+            {
+                var dt = dtArr[i];
+                // Rents one at a time in order, so ghost i always matches dtArr[i].
+                var b = await p.RentAsync();
+                b.OnRent(dt, this.p);
+                recordEncoreArr.Add(b);
+            }
+
+        }
+
+        public void AddRecord(int levelIndex, Vector3[] recordArr)
+        {
+            EncoreRecordData dt = new EncoreRecordData()
+            {
+                level = levelIndex,
+                x = recordArr.Select(x => x.x).ToArray(),
+                y = recordArr.Select(x => x.y).ToArray(),
+                z = recordArr.Select(x => x.z).ToArray(),
+            };
+            // Drops the oldest entry once there are more than five, which keeps up to six paths.
+            if (dtArr.Count > 5)
+            {
+                dtArr.RemoveAt(0);
+            }
+            dtArr.Add(dt);
+        }
+    }
+}
