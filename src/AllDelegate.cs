@@ -98,6 +98,10 @@ namespace ETModel
             public bool isEnter;
         }
 
+        public struct GameMainMenu
+        {
+        }
+
         /// <summary>
         /// These stay null until a handler is added, and static handlers outlive scene changes
         /// unless removed.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using ETModel;
 using ETModel.Encore;
 using UnityEngine;
@@ -63,9 +64,9 @@ namespace ETModel {
             c= default(T);
             return false;
         }
-        public IEnumerable<IConfig> GetAll<T>() where T : IConfig {
+        public IEnumerable<T> GetAll<T>() where T : IConfig {
             Type type = typeof(T);
-            return GetAll(type);
+            return GetAll(type).Cast<T>();
         }
 
         public IConfig GetOne(Type type) {

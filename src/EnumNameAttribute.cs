@@ -6,7 +6,7 @@ namespace ETModel
     /// <summary>
     /// 不要放入Unity文件夹 会报错 Unity序列化枚举值用的 自动运行
     /// </summary>
-    [AttributeUsage(AttributeTargets.Enum)]
+    [AttributeUsage(AttributeTargets.Enum | AttributeTargets.Field)]
     public class EnumNameAttribute : PropertyAttribute
     {
         // 定义自定义的参数用于反射（可能为不定参数，实现比较灵活）

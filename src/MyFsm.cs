@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Stateless;
 using Stateless.Graph;
 using UniRx.Async;
@@ -8,18 +10,32 @@ namespace ETModel
 {
     /// <summary>
     /// A Stateless machine with one shared "any" state, whose permitted triggers lead into chosen
-    /// states.
+    /// states. The state is kept here so SetStateAsAny can set it; continuations stay on the
+    /// caller's SynchronizationContext; each transition ends by running the new state's
+    /// activation actions (after its entry actions).
     /// </summary>
     public class MyFsm<S, T> : StateMachine<S, T>
     {
         protected readonly Dictionary<T, S> anyToSet;
         protected FiringMode defaultMode;
         protected readonly S anyState;
-        public MyFsm(S anyState, S initialState, FiringMode firingMode) : base(initialState, firingMode)
+        private readonly StateRef stateRef;
+
+        private class StateRef { public S value; }
+
+        public MyFsm(S anyState, S initialState, FiringMode firingMode = FiringMode.Queued)
+            : this(new StateRef { value = initialState }, anyState, firingMode)
         {
+        }
+
+        private MyFsm(StateRef state, S anyState, FiringMode firingMode) : base(() => state.value, s => state.value = s, firingMode)
+        {
+            stateRef = state;
             this.anyState = anyState;
             defaultMode = firingMode;
             anyToSet = new Dictionary<T, S>();
+            RetainSynchronizationContext = true;
+            OnTransitionCompletedAsync(t => ActivateAsync());
         }
 
         /// <summary>
@@ -33,16 +49,20 @@ namespace ETModel
             Configure(anyState).Permit(trigger, state);
         }
 
-        public MyFsm<S, T> ChangeFiringMode(FiringMode mode)
-        {
-            _firingMode = mode;
-            // Returns this so it can be chained.
-            return this;
-        }
-
         protected void SetStateAsAny()
         {
-            State = anyState;
+            stateRef.value = anyState;
+        }
+
+        /// <summary>
+        /// For a trigger added with AddAnyTo, moves to the any state first, so it fires from
+        /// whatever state the machine is in.
+        /// </summary>
+        public UniTask FireAnyAsync(T trigger)
+        {
+            if (anyToSet.ContainsKey(trigger))
+                SetStateAsAny();
+            return StateMachineEx.ToUniTask(FireAsync(trigger));
         }
     }
 
@@ -66,7 +86,7 @@ namespace ETModel
         {
             if (fsm.CanFire(trigger))
             {
-                return fsm.FireAsync(trigger);
+                return ToUniTask(fsm.FireAsync(trigger));
             }
 
             Log.Debug($"{trigger} : fire失败 ");
@@ -79,6 +99,24 @@ namespace ETModel
             // On activation this fires default(T2), which for an enum trigger is the member with
             // value 0, if the state permits it.
             return config.OnActivate(() => TryFire(config.Machine, default(T2)), null);
+        }
+
+        internal static async UniTask ToUniTask(Task task)
+        {
+            await task;
+        }
+
+        /// <summary>
+        /// Hands UniTask-returning handlers to Stateless, which takes Func&lt;Task&gt;.
+        /// </summary>
+        public static StateMachine<S, T>.StateConfiguration OnEntryAsync<S, T>(this StateMachine<S, T>.StateConfiguration config, Func<UniTask> entryAction)
+        {
+            return config.OnEntryAsync(async () => await entryAction());
+        }
+
+        public static StateMachine<S, T>.StateConfiguration OnActivateAsync<S, T>(this StateMachine<S, T>.StateConfiguration config, Func<UniTask> activateAction)
+        {
+            return config.OnActivateAsync(async () => await activateAction());
         }
 
         public static string GetGraphString<T1, T2>(this StateMachine<T1, T2> fsm)

@@ -48,7 +48,7 @@ namespace ETModel
         DelegateMgr delegateMgr;
         CommonMgr commonMgr;
         AnalyserMgr analyserMgr;
-        AudioMgr au;
+        EncoreAudioMgrComp au;
 
         [ShowInInspector]
         public EGameState fsmState
@@ -133,7 +133,7 @@ namespace ETModel
             delegateMgr = Game.GetMgr<DelegateMgr>();
             commonMgr = Game.GetMgr<CommonMgr>();
             analyserMgr = Game.GetMgr<AnalyserMgr>();
-            au = Game.GetMgr<AudioMgr>();
+            au = Game.GetMgr<EncoreAudioMgrComp>();
         }
 
         void OnApplicationPause(bool pause)

@@ -101,7 +101,7 @@ namespace ETModel
         {
             if (Game.GetMgr<AnalyserMgr>(out var ana))
             {
-                ana.LogAppEvent("fb_mobile_click_rat_my_app", parameters: ("fb_rate_my_app_type", obj));
+                ana.LogAppEvent("fb_mobile_click_rat_my_app", null, ("fb_rate_my_app_type", obj));
             }
 
             switch (obj)

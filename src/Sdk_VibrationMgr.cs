@@ -48,7 +48,7 @@ namespace ETModel
             if (onOff && Timer > cd)
             {
                 Timer = 0;
-                MMVibrationManager.Haptic(hapticTypes);
+                MMVibrationManager.Haptic((HapticTypes)hapticTypes);
             }
         }
 

@@ -162,6 +162,24 @@ namespace ETModel
 
         protected Dictionary<Type, IUISub> _compDict = new Dictionary<Type, IUISub>();
         /// <summary>
+        /// Mirror of RemoveSub: one sub per runtime type, a second of the same type is ignored.
+        /// </summary>
+        public void AddSub<T>(T comp) where T : IUISub
+        {
+            Type t = comp.GetType();
+            if (_compDict.ContainsKey(t))
+                return;
+            _compDict.Add(t, comp);
+            onShowing += comp.OnShowing;
+            onClosing += comp.OnClosing;
+            onClosed += comp.OnClosed;
+            onShowed += comp.OnShowed;
+
+            uisubList = uisubList ?? new List<UISub>();
+            if (comp is UISub sub && !uisubList.Contains(sub))
+                uisubList.Add(sub);
+        }
+        /// <summary>
         /// Removal is keyed by the runtime type, so only one sub per type is tracked.
         /// </summary>
         public void RemoveSub<T>(T comp) where T : IUISub

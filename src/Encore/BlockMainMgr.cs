@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Common;
 using DG.Tweening;
 using ETModel.Common;
 using Sirenix.OdinInspector;

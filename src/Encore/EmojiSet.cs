@@ -1,5 +1,4 @@
 using DG.Tweening;
-using NeverForgetList;
 using UnityEngine;
 
 namespace ETModel.Encore

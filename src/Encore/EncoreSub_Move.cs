@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using DG.Tweening;
 using ETModel.Common;
-using Script;
 using System;
 using UniRx;
 using UniRx.Async;

@@ -156,7 +156,7 @@ namespace ETModel.Encore
                 Game.GetMgr(out SDK_FaceBookComponent fbMgr) && 
                 Game.GetMgr(out SDK_RateMyAppMgrComp rateMgr) && fbMgr != null)
             {
-                fbMgr.LogAppEvent("fb_mobile_player_prefer", paramValuesToSum: 
+                fbMgr.LogAppEvent("fb_mobile_player_prefer", null,
                     ("fb_pause_times", Game.SingletonMgrComp.pauseTimes),
                     ("fb_lvl_level", Game.SingletonMgrComp.m_playerDt.currentLevel),
                     ("fb_lvl_showlevel", Game.SingletonMgrComp.m_playerDt.showLevel),
@@ -192,7 +192,7 @@ namespace ETModel.Encore
 
                     if (Game.GetMgr(out SDK_FaceBookComponent fbNewGameing))
                     {
-                        fbNewGameing.LogAppEvent("fb_mobile_level_start", paramValuesToSum:
+                        fbNewGameing.LogAppEvent("fb_mobile_level_start", null,
                             ("fb_lvl_level", Game.SingletonMgrComp.m_playerDt.currentLevel),
                             ("fb_lvl_showlevel", Game.SingletonMgrComp.m_playerDt.showLevel));
                     }
@@ -224,7 +224,7 @@ namespace ETModel.Encore
                 case EGameState.ReviveGameing:
                     if (Game.GetMgr(out SDK_FaceBookComponent fbRev))
                     {
-                        fbRev.LogAppEvent("fb_mobile_level_revive", paramValuesToSum:
+                        fbRev.LogAppEvent("fb_mobile_level_revive", null,
                             ("fb_lvl_level", Game.SingletonMgrComp.m_playerDt.currentLevel),
                             ("fb_lvl_showlevel", Game.SingletonMgrComp.m_playerDt.showLevel));
                     }
@@ -235,7 +235,7 @@ namespace ETModel.Encore
                 case EGameState.GameLose_1:
                     if (Game.GetMgr(out SDK_FaceBookComponent fbLose1))
                     {
-                        fbLose1.LogAppEvent("fb_mobile_level_end", paramValuesToSum:
+                        fbLose1.LogAppEvent("fb_mobile_level_end", null,
                             ("fb_lvl_level", Game.SingletonMgrComp.m_playerDt.currentLevel),
                             ("fb_lvl_showlevel", Game.SingletonMgrComp.m_playerDt.showLevel),
                             ("fb_end_state", EGameEnd.失败.ToString()),
@@ -269,7 +269,7 @@ namespace ETModel.Encore
                 case EGameState.GameLose_2:
                     if (Game.GetMgr(out SDK_FaceBookComponent fbLose2))
                     {
-                        fbLose2.LogAppEvent("fb_mobile_level_end", paramValuesToSum:
+                        fbLose2.LogAppEvent("fb_mobile_level_end", null,
                             ("fb_lvl_level", Game.SingletonMgrComp.m_playerDt.currentLevel),
                             ("fb_lvl_showlevel", Game.SingletonMgrComp.m_playerDt.showLevel),
                             ("fb_end_state", EGameEnd.二次失败.ToString()),
@@ -492,7 +492,7 @@ namespace ETModel.Encore
 
                         if (Game.GetMgr(out SDK_FaceBookComponent fbWin))
                         {
-                            fbWin.LogAppEvent("fb_mobile_level_end", paramValuesToSum:
+                            fbWin.LogAppEvent("fb_mobile_level_end", null,
                                 ("fb_lvl_level", Game.SingletonMgrComp.m_playerDt.currentLevel),
                                 ("fb_lvl_showlevel", Game.SingletonMgrComp.m_playerDt.showLevel),
                                 ("fb_end_state", EGameEnd.胜利.ToString()),
@@ -521,7 +521,7 @@ namespace ETModel.Encore
                         
                         if (Game.GetMgr(out SDK_FaceBookComponent fbWin))
                         {
-                            fbWin.LogAppEvent("fb_mobile_level_end", paramValuesToSum:
+                            fbWin.LogAppEvent("fb_mobile_level_end", null,
                                 ("fb_lvl_level", Game.SingletonMgrComp.m_playerDt.currentLevel),
                                 ("fb_lvl_showlevel", Game.SingletonMgrComp.m_playerDt.showLevel),
                                 ("fb_end_state", EGameEnd.分数不足失败.ToString()),

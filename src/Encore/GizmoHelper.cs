@@ -22,5 +22,9 @@ namespace ETModel.Encore
         {
             instance = this;
         }
+
+        void OnDrawGizmos() => onDrawGizmos?.Invoke();
+
+        void OnDrawGizmosSelected() => onDrawGizmosSelected?.Invoke();
     }
 }

@@ -153,7 +153,7 @@ namespace ETModel.Encore {
 		}
 
 		public void RemoveAds() {
-			this.bannerAd.Hide(destroy: false);
+			this.bannerAd.Hide(false);
 		}
 
 		int interstitialCD = 60;

@@ -1,5 +1,4 @@
 using ETModel;
-using QGame;
 using Sirenix.OdinInspector;
 using ETModel.Encore;
 using UnityEngine.Purchasing;

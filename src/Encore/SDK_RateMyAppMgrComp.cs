@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using DG.Tweening;
 using Spine.Unity;
-using Bridato;
 using TMPro;
 using Coffee.UIEffects;
 using Coffee.UIExtensions;
@@ -10,7 +9,6 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 using ETModel;
 using ETModel.Encore;
-using QGame;
 
 using UniRx.Async;
 using ETModel.Common;
@@ -29,7 +27,7 @@ namespace ETModel.Encore {
 			base.Awake();
 
 			if(ETModel.Game.GetMgr(out SaverMgr saver)) {
-				dt = saver.Load<Date>(null, encode: false);
+				dt = saver.Load<Date>(null, useDecoding: false);
 			}
 
 			delegateMgr.Sub<AllDelegate.GamePauseOrFocus>(this, OnQuit);
@@ -46,7 +44,7 @@ namespace ETModel.Encore {
 		private void OnQuit(AllDelegate.GamePauseOrFocus obj) {
 			if(obj.isPause) {
 				if(ETModel.Game.GetMgr(out SaverMgr saver)) {
-					saver.Save<Date>(dt, null, encode: false);
+					saver.Save<Date>(dt, null, useEncoding: false);
 				}
 			}
 		}
@@ -87,7 +85,7 @@ namespace ETModel.Encore {
 				string yes = localizeMgr.GetByKey(19);
 				string noToRate = localizeMgr.GetByKey(20);
 				string noOnFeedback = localizeMgr.GetByKey(21);
-				string iosid = "YOUR_IOS_APP_ID";
+				string iosid = localizeMgr.GetByKey("appId");
 				// The two "no" labels are passed to RateApp in the order feedback first, then
 				// rate.
 				NativeToolkit.RateApp(title, des, yes, noOnFeedback, noToRate, iosid, AppRated);
@@ -112,7 +110,7 @@ namespace ETModel.Encore {
 						// Later means four levels on, e.g. answering at level 6 re-prompts from
 						// level 10. This choice is saved at once.
 						dt.targetLevel = Game.SingletonMgrComp.m_playerDt.currentLevel + 4;
-						saver.Save<Date>(dt, null, encode: false);
+						saver.Save<Date>(dt, null, useEncoding: false);
 					}
 					break;
 				case "2":

@@ -4,7 +4,6 @@ using Pathfinding;
 using UnityEngine;
 using DG.Tweening;
 using Spine.Unity;
-using Bridato;
 using TMPro;
 using Coffee.UIEffects;
 using Coffee.UIExtensions;
@@ -44,7 +43,7 @@ namespace ETModel.Encore {
 			}
 			if(Game.SingletonMgrComp.m_playerDt.isShakeOn2 && Timer > cd) {
 				Timer = 0;
-				MMVibrationManager.Haptic(hapticTypes);
+				MMVibrationManager.Haptic((HapticTypes)hapticTypes);
 			}
 		}
 		void Update() {

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using ETHotfix.Encore;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,15 +1,12 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Shapes.Encore.Evt;
 using Cinemachine;
 using DG.Tweening;
 using Shapes;
-using SampleExtensions;
 using UniRx.Async;
 using UniRx;
 using ETModel.Common;
-using static ETModel.PlayerMgrComp;
 using UnityEngine.Purchasing;
 using UnityEngine.EventSystems;
 using UniRx.Triggers;

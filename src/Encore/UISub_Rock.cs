@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Shapes.Encore.Evt;
 using System.Collections;
 using Cinemachine;
 using DG.Tweening;
 using Shapes;
-using SampleExtensions;
 using UniRx.Async;
 using UniRx;
 using ETModel.Common;
 using UnityEngine;
 using ETModel.Encore;
-using Money = ETModel.Common.Money;
-using Internal;
 #pragma warning disable CS0649
 
 namespace ETModel.Encore

@@ -5,12 +5,9 @@ using UnityEngine.UI;
 using Cinemachine;
 using DG.Tweening;
 using Shapes;
-using SampleExtensions;
-using Shapes.Encore.Evt;
 using UniRx.Async;
 using UniRx;
 using ETModel.Common;
-using Internal;
 
 #pragma warning disable CS0649
 

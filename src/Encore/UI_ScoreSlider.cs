@@ -102,6 +102,7 @@ namespace ETModel.Encore
 
         public void ShowValue(int newNeed = -1)
         {
+            if (newNeed > 0) need = newNeed;
         }
     }
 }

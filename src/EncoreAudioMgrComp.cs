@@ -7,7 +7,7 @@ namespace ETModel
     /// <summary>
     /// Plays clips loaded from Resources/_AudioClips, one AudioSource per clip name.
     /// </summary>
-    public class AudioMgr : MonoMgr<AudioMgr>
+    public class EncoreAudioMgrComp : MonoMgr<EncoreAudioMgrComp>
     {
         public AudioClip[] clipArr;
 
@@ -103,7 +103,7 @@ namespace ETModel
 		public bool TryPlay(string key, bool restart = true, float pitch = 1, float volume = 1)
         {
             // Returns false whenever sound is disabled in player data, even if the key exists.
-            if (!ETModel.Game.GetMgr<CommonMgr>().m_playerDt.isAudioOn)
+            if (!Game.SingletonMgrComp.m_playerDt.isAudioOn)
             {
                 return false;
             }

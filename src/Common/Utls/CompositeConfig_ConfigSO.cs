@@ -1,0 +1,6 @@
+namespace ETModel.Common.Utls
+{
+    public class CompositeConfig_ConfigSO : ConfigSO<CompositeConfig>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ETModel.Common.Utls
+{
+    public class GameCommonConfig_ConfigSO : ConfigSO<GameCommonConfig>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ETModel.Common.Utls
+{
+    public class LevelConfig_ConfigSO : ConfigSO<LevelConfig>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ETModel.Common.Utls
+{
+    public class NumExpansionConfig_ConfigSO : ConfigSO<NumExpansionConfig>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ETModel.Common.Utls
+{
+    public class PlayerData_ConfigSO : ConfigSO<PlayerData>
+    {
+    }
+}

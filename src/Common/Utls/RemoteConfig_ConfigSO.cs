@@ -1,0 +1,6 @@
+namespace ETModel.Common.Utls
+{
+    public class RemoteConfig_ConfigSO : ConfigSO<RemoteConfig>
+    {
+    }
+}

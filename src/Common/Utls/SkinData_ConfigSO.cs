@@ -1,0 +1,6 @@
+namespace ETModel.Common.Utls
+{
+    public class SkinData_ConfigSO : ConfigSO<SkinData>
+    {
+    }
+}

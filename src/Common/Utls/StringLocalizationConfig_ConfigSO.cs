@@ -1,0 +1,6 @@
+namespace ETModel.Common.Utls
+{
+    public class StringLocalizationConfig_ConfigSO : ConfigSO<StringLocalizationConfig>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ETModel
+{
+    /// <summary>
+    /// Marks a DelegateMgr subscriber; its reference is the key of its subscriptions.
+    /// </summary>
+    public interface IDelegate
+    {
+    }
+}

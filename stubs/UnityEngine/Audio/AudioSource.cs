@@ -1,0 +1,30 @@
+// Stand-in for UnityEngine's AudioClip and AudioSource (engine replaced; see README): no sound; playback state follows game time.
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+        public float length => frequency > 0 ? (float)samples / frequency : 0f;
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        [System.NonSerialized] float startedAt = float.NaN;
+
+        // Playing from Play until Stop, or until a non-looping clip has run its length at this pitch.
+        public bool isPlaying =>
+            !float.IsNaN(startedAt) && clip != null && (loop || (Time.time - startedAt) * Mathf.Abs(pitch) < clip.length);
+
+        public void Play() => startedAt = Time.time;
+        public void Stop() => startedAt = float.NaN;
+    }
+}
