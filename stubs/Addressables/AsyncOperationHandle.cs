@@ -18,7 +18,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     }
 
     // Runs its work at the next frame's EngineLoop.EarlyUpdate: a result means Succeeded, an exception Failed
-    // (logged through Debug.LogError, the Task then ends with the default result as in Addressables).
+    // (logged through Debug.LogException, the Task then ends with the default result as in Addressables).
     internal sealed class Operation<T> : OperationBase
     {
         public T Result;
@@ -31,7 +31,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             LoopRunner.Update.Add(() =>
             {
                 try { Result = work(); Status = AsyncOperationStatus.Succeeded; }
-                catch (Exception e) { Exception = e; Status = AsyncOperationStatus.Failed; Debug.LogError(e.Message); }
+                catch (Exception e) { Exception = e; Status = AsyncOperationStatus.Failed; Debug.LogException(e); }
                 var done = Completed; Completed = null;
                 done?.Invoke(new AsyncOperationHandle<T>(this));
                 Task.TrySetResult(Result);

@@ -49,7 +49,7 @@ namespace DG.Tweening
         {
             if (!active) return false;
             if (target is UnityEngine.Object o && o == null) { active = false; return false; }
-            if (delay > 0) { delay -= dt; if (delay > 0) return true; dt = -delay; delay = 0; }
+            if (delay > 0) { delay -= dt; if (delay > 1e-5f) return true; dt = Math.Max(0f, -delay); delay = 0; }
             if (!started) { started = true; Startup(); }
             elapsed += dt;
             bool end = duration <= 0 || elapsed + 1e-5 >= duration;
@@ -106,7 +106,7 @@ namespace DG.Tweening
                 var t = active[i];
                 bool keep;
                 try { keep = t.Step(dt); }
-                catch (Exception e) { Debug.LogError(e); t.active = false; keep = false; }
+                catch (Exception e) { Debug.LogException(e); t.active = false; keep = false; }
                 if (keep && j < active.Count) active[j++] = t;
             }
             if (active.Count >= n) active.RemoveRange(j, n - j);

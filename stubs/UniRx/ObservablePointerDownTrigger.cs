@@ -7,12 +7,12 @@ namespace UniRx.Triggers
 {
     public class ObservablePointerDownTrigger : MonoBehaviour, IPointerDownHandler
     {
-        readonly Subject<PointerEventData> onPointerDown = new Subject<PointerEventData>();
+        [NonSerialized] Subject<PointerEventData> onPointerDown; // not copied by Instantiate: a clone has its own subscribers
 
-        void IPointerDownHandler.OnPointerDown(PointerEventData eventData) => onPointerDown.OnNext(eventData);
+        void IPointerDownHandler.OnPointerDown(PointerEventData eventData) => onPointerDown?.OnNext(eventData);
 
-        public IObservable<PointerEventData> OnPointerDownAsObservable() => onPointerDown;
+        public IObservable<PointerEventData> OnPointerDownAsObservable() => onPointerDown ??= new Subject<PointerEventData>();
 
-        void OnDestroy() => onPointerDown.OnCompleted();
+        void OnDestroy() => onPointerDown?.OnCompleted();
     }
 }

@@ -1,8 +1,6 @@
 // Stand-in for UniTask v1's player-loop runner: per-timing work lists driven by UnityEngine.EngineLoop (engine replaced; see README).
 using System;
 using System.Collections.Generic;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace UniRx.Async.Internal
@@ -37,31 +35,10 @@ namespace UniRx.Async.Internal
                 var item = active[i];
                 bool keep;
                 try { keep = item(); }
-                catch (Exception e) { Debug.LogError(e); keep = false; }
+                catch (Exception e) { Debug.LogException(e); keep = false; }
                 if (keep && j < active.Count) active[j++] = item;
             }
             if (active.Count >= n) active.RemoveRange(j, n - j);
-        }
-
-        // Continues inline when the task completes on the awaiting thread (the loop thread); otherwise posts the
-        // continuation to the SynchronizationContext captured at the await (the loop's), never running it on a pool thread.
-        public static void OnCompleted(Task task, Action continuation)
-        {
-            if (task == null) { continuation(); return; }
-            var ctx = SynchronizationContext.Current;
-            int thread = Environment.CurrentManagedThreadId;
-            task.ConfigureAwait(false).GetAwaiter().UnsafeOnCompleted(() =>
-            {
-                if (ctx == null || Environment.CurrentManagedThreadId == thread) continuation();
-                else ctx.Post(s => ((Action)s)(), continuation);
-            });
-        }
-
-        // Forget(): a fault is reported through Debug.LogError once the task ends; cancellation is ignored.
-        public static void Forget(Task task)
-        {
-            if (task == null) return;
-            OnCompleted(task, () => { if (task.IsFaulted) Debug.LogError(task.Exception.InnerExceptions.Count == 1 ? task.Exception.InnerException : task.Exception); });
         }
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
         public float angularDrag { get; set; } = 0.05f;
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
-        public bool detectCollisions { get; set; } = true;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void MovePosition(Vector3 position) => m_MoveTarget = position;
@@ -97,7 +96,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
         public PhysicMaterial sharedMaterial { get; set; }
         public PhysicMaterial material { get => sharedMaterial ??= new PhysicMaterial(); set => sharedMaterial = value; }
         public Rigidbody attachedRigidbody
@@ -186,7 +184,6 @@ namespace UnityEngine
         internal static readonly List<Rigidbody> s_Bodies = new();
         static readonly bool[,] s_Ignore = new bool[32, 32];
         static Dictionary<(Collider, Collider), bool> s_Contacts = new();
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { s_Ignore[layer1, layer2] = ignore; s_Ignore[layer2, layer1] = ignore; }
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_Ignore[layer1, layer2];
@@ -194,7 +191,7 @@ namespace UnityEngine
         internal static void ResetState()
         {
             s_Colliders.Clear(); s_Bodies.Clear(); s_Contacts.Clear();
-            Array.Clear(s_Ignore); LayerMask.ResetNames(); gravity = new Vector3(0, -9.81f, 0);
+            Array.Clear(s_Ignore); LayerMask.ResetNames();
         }
 
         struct Entry { public Collider col; public Rigidbody rb; public Bounds b; }
@@ -219,7 +216,6 @@ namespace UnityEngine
                 {
                     var b = live[j];
                     if ((a.rb == null && b.rb == null) || ReferenceEquals(a.rb, b.rb)) continue;
-                    if ((a.rb != null && !a.rb.detectCollisions) || (b.rb != null && !b.rb.detectCollisions)) continue;
                     if (s_Ignore[a.col.gameObject.layer & 31, b.col.gameObject.layer & 31] || !a.b.Intersects(b.b)) continue;
                     bool trigger = a.col.isTrigger || b.col.isTrigger;
                     if (!trigger && (a.rb == null || a.rb.isKinematic) && (b.rb == null || b.rb.isKinematic)) continue;
