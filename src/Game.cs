@@ -228,6 +228,53 @@ namespace ETModel
 
         public static event Action onFixedUpdate;
 
+        /// <summary>
+        /// The start: the event bus and the saver first (managers subscribe in their constructors
+        /// and Awakes), then Fire is open.
+        /// </summary>
+        private void Awake()
+        {
+            delegateMgr = AddMgr<DelegateMgr>();
+            SaveComponent = AddMgr<SaverMgr>();
+            isInited = true;
+        }
+
+        /// <summary>
+        /// Runs after every scene object's Awake, so scene managers (UIMgr with its layers …) are
+        /// registered and AddMgr returns them. ConfigMgr and LoaderMgr each move the preload chain
+        /// one step (ConfigMgr in its Awake, LoaderMgr once Addressables is ready).
+        /// </summary>
+        private void Start()
+        {
+            aaMgr = AddMgr<LoaderMgr>();
+            GameProcessMgrComp = AddMgr<ETModel.Encore.GameProcessMgrComp>();
+            AddMgr<ConfigMgr>();
+            localizationComponent = AddMgr<LocalizeMgr>();
+            uiMgr = UIComponent = AddMgr<UIMgr>();
+            AddMgr<PlayerMoneyMgrComp>();
+            SingletonMgrComp = AddMgr<ETModel.Encore.GameSingletonMgrComp>();
+            AddMgr<EncoreAudioMgrComp>();
+            AddMgr<ETModel.Encore.EncoreMainMgrComp>();
+            AddMgr<ETModel.Encore.LevelFragMgrComp>();
+            AddMgr<ETModel.Encore.BlockMainMgr>();
+            AddMgr<ETModel.Encore.EnocreRecordDataMgrComp>();
+            AddMgr<ETModel.Encore.SDK_FaceBookComponent>();
+            AddMgr<ETModel.Encore.SDK_IronSourceMgrComp>();
+            AddMgr<ETModel.Encore.SDK_RateMyAppMgrComp>();
+            AddMgr<ETModel.Encore.SDK_VibrationMgrComp>();
+            aaMgr.InitiallizeAA();
+        }
+
+        private void OnApplicationPause(bool pause)
+        {
+            delegateMgr?.Fire(new AllDelegate.GamePauseOrFocus { isPause = pause, fromPause = true });
+        }
+
+        private void OnApplicationFocus(bool focus)
+        {
+            delegateMgr?.Fire(new AllDelegate.GamePauseOrFocus { isPause = !focus, fromPause = false });
+        }
+
         private void Update()
         {
             onUpdate?.Invoke();

@@ -101,6 +101,7 @@ namespace ETModel.Encore
 
         private void Update()
         {
+            AllDelegate.Update?.Invoke();
         }
 
         #region 游戏内changeColor变化

@@ -1,0 +1,77 @@
+// The example: does the engine's part for the Encore game. It builds the assets and the scene, runs the frame loop
+// and turns input lines into input: frames N | click PATH | drag DX DY N | pause | resume | screen | quit.
+using System;
+using System.Globalization;
+using System.IO;
+using ETModel.Encore;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Example
+{
+    static class Program
+    {
+        static void Main()
+        {
+            // PlayerPrefs and remote settings live in a folder of the example unless the settings point elsewhere.
+            var data = Path.Combine(AppContext.BaseDirectory, "data");
+            Default("UNITY_PLAYERPREFS_PATH", Path.Combine(data, "playerprefs.json"));
+            Default("UNITY_REMOTESETTINGS_PATH", Path.Combine(data, "remotesettings.json"));
+
+            // One stream, in order: the game's logs, warnings and errors, and the screens.
+            Console.SetError(Console.Out);
+            Assets.Register();
+            Scene.Build();
+            EngineLoop.Frame();
+            // The remote settings arrive once the game runs.
+            RemoteSettings.ForceUpdate();
+
+            string line;
+            while ((line = Console.ReadLine()) != null && Run(line.Trim()))
+            {
+            }
+            Application.Quit();
+        }
+
+        static void Default(string name, string value)
+        {
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name)))
+                Environment.SetEnvironmentVariable(name, value);
+        }
+
+        static bool Run(string line)
+        {
+            var a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (a.Length == 0) return true;
+            switch (a[0])
+            {
+                case "frames":
+                    EngineLoop.Frames(int.Parse(a[1]));
+                    break;
+                case "click":
+                    var path = line.Substring(5).Trim();
+                    var target = GameObject.Find(path);
+                    if (!target || !UIInput.Click(target)) Console.WriteLine($"click: nothing to click at {path}");
+                    break;
+                case "drag":
+                    var input = UnityEngine.Object.FindObjectOfType<UISub_Input>();
+                    var delta = new Vector2(float.Parse(a[1], CultureInfo.InvariantCulture), float.Parse(a[2], CultureInfo.InvariantCulture));
+                    if (!input || UIInput.Drag(input.gameObject, delta, int.Parse(a[3])) == null) Console.WriteLine("drag: no active input area");
+                    break;
+                case "pause":
+                case "resume":
+                    Application.SetPause(a[0] == "pause");
+                    break;
+                case "screen":
+                    ScreenPrinter.Print(Console.Out);
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    Console.WriteLine($"unknown input: {line}");
+                    break;
+            }
+            return true;
+        }
+    }
+}
