@@ -9,9 +9,20 @@ using UnityEngine.EventSystems;
 
 namespace Example
 {
-    static class Program
+    public static class Program
     {
         static void Main()
+        {
+            Start();
+            string line;
+            while ((line = Console.ReadLine()) != null && Run(line.Trim()))
+            {
+            }
+            Application.Quit();
+        }
+
+        /// <summary>Registers the assets, builds the scene and runs its first frame.</summary>
+        public static void Start()
         {
             // PlayerPrefs and remote settings live in a folder of the example unless the settings point elsewhere.
             var data = Path.Combine(AppContext.BaseDirectory, "data");
@@ -25,12 +36,6 @@ namespace Example
             EngineLoop.Frame();
             // The remote settings arrive once the game runs.
             RemoteSettings.ForceUpdate();
-
-            string line;
-            while ((line = Console.ReadLine()) != null && Run(line.Trim()))
-            {
-            }
-            Application.Quit();
         }
 
         static void Default(string name, string value)
@@ -39,7 +44,8 @@ namespace Example
                 Environment.SetEnvironmentVariable(name, value);
         }
 
-        static bool Run(string line)
+        /// <summary>Runs one input line; false on quit.</summary>
+        public static bool Run(string line)
         {
             var a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (a.Length == 0) return true;

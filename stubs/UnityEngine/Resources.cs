@@ -15,7 +15,7 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(string className) =>
-            AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(t => t != null) is Type t ? CreateInstance(t) : null;
+            Resources.FindType(className) is Type t ? CreateInstance(t) : null;
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -159,9 +159,10 @@ namespace UnityEngine
             return so;
         }
 
-        static Type FindType(string name)
+        internal static Type FindType(string name)
         {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            // The game's assemblies are those loaded beside the engine (its load context).
+            foreach (var asm in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Resources).Assembly).Assemblies)
                 if (asm.GetType(name) is Type t) return t;
             return null;
         }
