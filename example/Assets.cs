@@ -191,8 +191,8 @@ namespace Example
 
         /// <summary>
         /// A course piece 24 long with seven rows of blocks across the road. The type sets the difficulty: type 1
-        /// holds edible blocks only; from type 2 every third row is a hazard row with gaps; from type 4 a fever
-        /// pickup lies mid-piece; edible blocks grow a tier every two type steps. N shifts the pattern.
+        /// holds edible blocks only; from type 2 every third row is a hazard row with gaps; from type 4 three fever
+        /// pickups lie at its start; edible blocks grow a tier every two type steps. N shifts the pattern.
         /// </summary>
         static GameObject Fragment(int t, int n)
         {
@@ -213,9 +213,10 @@ namespace Example
                         edible++;
                     }
                 }
-            if (steps >= 2)
+            // Three fever pickups (a fever takes three) in the middle lane, between the first rows.
+            for (int k = 0; steps >= 2 && k < 3; k++)
             {
-                var pickup = Make.Child(root, "FeverPickup", new Vector3(13.5f, 0.5f, 0));
+                var pickup = Make.Child(root, "FeverPickup", new Vector3(1.5f + 3 * k, 0.5f, 0));
                 var model = Make.Child(pickup, "Model");
                 Make.Mesh(model, Art.Gold);
                 var trigger = Make.Child(model, "Trigger");
@@ -287,6 +288,7 @@ namespace Example
             Make.Add<EnvSub_EndCollecor>(collector);
             var bar = Make.WorldCanvas(root, "ScoreBar", new Vector3(12, 3, 0));
             Make.Add<UI_ScoreSlider>(bar, s => { s.slider = Make.Slider(bar, "Slider"); s.scoreText = Make.Text(bar, "Score"); });
+            Finish.Vfx(root);
             return root;
         }
 
@@ -314,6 +316,8 @@ namespace Example
             var root = GameObject.CreatePrefab("Baifenbi");
             var canvas = Make.WorldCanvas(root, "Canvas", new Vector3(0, 2, 0));
             Make.Add<UI_Percent>(root, p => { p.percentText = Make.Text(canvas, "Percent"); p.meshR = Make.Mesh(Make.Child(root, "Line"), Art.Start); });
+            // The marker shows only near the ball (the config's UI distances).
+            Make.Add<OpenCloseSelf>(root);
             return root;
         }
 
@@ -336,7 +340,7 @@ namespace Example
             return root;
         }
 
-        /// <summary>A ghost of an earlier try: a ball (no collider) that EncoreSub_RecordMove walks along a path.</summary>
+        /// <summary>A ghost of an earlier try: a ball (no collider) that EncoreSub_RecordMove walks along a path, its runner placed by EncoreSub_ManMove (isRecord).</summary>
         static GameObject RecordGhost()
         {
             var root = GameObject.CreatePrefab("EncoreRecordPrefab");
@@ -352,6 +356,7 @@ namespace Example
                 m.compGroup = Make.Child(ball, "CompGroup").transform; m.encoreSettings = new EncoreSettings();
             });
             Make.Add<EncoreSub_RecordMove>(ball);
+            Make.Add<EncoreSub_ManMove>(ball, mm => mm.isRecord = true);
             return root;
         }
 
@@ -396,6 +401,7 @@ namespace Example
                 s.cannotUnlock = Art.Sprite("unlock_off");
                 s.pool = new UISub_Skin.SlotPool { prefab = slot.GetComponent<UI_SkinSlot>(), parent = s.content.gameObject };
             });
+            SkinShop.Prefab(root, slot.GetComponent<UI_SkinSlot>());
             return root;
         }
 

@@ -1,5 +1,5 @@
 // The example: does the engine's part for the Encore game. It builds the assets and the scene, runs the frame loop
-// and turns input lines into input: frames N | click PATH | drag DX DY N | pause | resume | screen | quit.
+// and turns input lines into input: frames N | click PATH | drag DX DY N | pause | resume | rate ANSWER | screen | quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -67,6 +67,10 @@ namespace Example
                 case "pause":
                 case "resume":
                     Application.SetPause(a[0] == "pause");
+                    break;
+                case "rate":
+                    // The player's answer to the native rate prompt: 0 never, 1 later, 2 rate now.
+                    if (a.Length < 2 || !NativeToolkit.AnswerRate(a[1])) Console.WriteLine("rate: no rate prompt open");
                     break;
                 case "screen":
                     ScreenPrinter.Print(Console.Out);

@@ -52,6 +52,7 @@ namespace Example
             Managers(Root("Managers"), vcam1, vcam2);
             SkinPreview(Root("SkinPreview", new Vector3(0, 0, 20)));
             UI(Root("UI"));
+            SceneParts.Attach(roots);
             foreach (var r in roots) r.SetActive(true);
         }
 
@@ -147,7 +148,7 @@ namespace Example
             Make.Add<BlockMainMgr>(root);
             Make.Add<CameraMgrComp>(Make.Child(root, "Cameras"), c => { c.cam1 = cam1; c.cam2 = cam2; });
             var counts = (SkinData)Resources.Load<SkinData_ConfigSO>("_Configs/SkinData").GetOne();
-            UnLock Unlock(string key, int count) => new UnLock { playerPrefsKey = key, boArr = new bool[count], baseCoin = 100, incCoin = 50, maxCoin = 500 };
+            UnLock Unlock(string key, int count) => new UnLock { playerPrefsKey = key, boArr = new bool[count], baseCoin = 2, incCoin = 2, maxCoin = 10 };
             Make.Add<EncoreSkinMgrComp>(Make.Child(root, "Skins"), s =>
             {
                 s.ov = Art.RunnerSkin;
@@ -219,6 +220,7 @@ namespace Example
                 p.audioOn = Art.Sprite("audioOn"); p.audioOff = Art.Sprite("audioOff");
                 p.shakeOn = Art.Sprite("shakeOn"); p.shakeOff = Art.Sprite("shakeOff");
             });
+            SkinShop.MenuButton(process);
 
             var gaming = Panel(EWindowLayer.Dynamic, "UI_Gaming", true);
             Make.Add<UISub_Gaming>(gaming, g =>

@@ -54,12 +54,18 @@ namespace Example
                     case Button b: o.WriteLine($"Button {Path(b)}{(b.interactable ? "" : " (not interactable)")}"); break;
                 }
             }
+            SkinShop.Print(o);
+            Finish.Print(o);
+            SceneParts.Print(o);
             var ball = EncoreMain.instance ? EncoreMain.instance.rb.position : Vector3.zero;
             var level = Game.SingletonMgrComp?.m_playerDt;
             Game.GetMgr(out LevelFragMgrComp frags);
             int pieces = Object.FindObjectsOfType<LevelFragMain>().Length;
             o.WriteLine($"ball ({F(ball.x)}, {F(ball.y)}, {F(ball.z)}) state {Game.GameProcessMgrComp?.fsmState} " +
                         $"level {level?.showLevel} pieces {pieces} scoreNeed {frags?.levelCfg?.scoreNeed} pauses {Game.SingletonMgrComp?.pauseTimes}");
+            // The ghosts of earlier lost tries in play (EncoreRecordPrefab copies whose object is on).
+            foreach (var g in Object.FindObjectsOfType<EncoreSub_RecordMove>())
+                o.WriteLine($"ghost {Path(g)} ({F(g.transform.position.x)}, {F(g.transform.position.y)}, {F(g.transform.position.z)})");
         }
     }
 }

@@ -385,7 +385,8 @@ namespace ETModel.Encore
                 EncoreSub_Expansion.instance.SetExpansion(currentLevelDt.expansion);
                 #endregion
                 #region 降级
-                if (compositeDtDict[currentLevelDt.compTier].need > currentLevelDt.exp)
+                // Slot compTier - 1 holds the threshold into the current tier; below it, one tier is lost.
+                if (compositeDtDict[currentLevelDt.compTier - 1].need > currentLevelDt.exp)
                 {
                     currentLevelDt.compTier--;
                     AllDelegate.LevelChangeCompTier?.Invoke(new AllDelegate.Level_ChangeCompTier { compTier = currentLevelDt.compTier });

@@ -760,7 +760,7 @@ namespace ETModel.Encore
             lvCfg.scoreNeed = scoreNeed;
             Log.Debug($"本关分数需求为： {scoreNeed}");
             {
-                start.GetComponentInChildren<UI_Percent>()?.ShowTargetScore(isRndLevel,scoreNeed, Game.SingletonMgrComp.m_playerDt.showLevel);
+                start.GetComponentInChildren<UI_Percent>(true)?.ShowTargetScore(isRndLevel,scoreNeed, Game.SingletonMgrComp.m_playerDt.showLevel);
                 
                 for (int i = 0; i < blockArr.Count; i++)
                 {

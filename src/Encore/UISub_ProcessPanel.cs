@@ -160,7 +160,7 @@ namespace ETModel.Encore
 
                 if(Game.GetMgr(out SaverMgr saver))
                 {
-                    saver.Save(sgMgr.m_playerDt, null, true);
+                    saver.Save(sgMgr.m_playerDt);
                 }
             }
 

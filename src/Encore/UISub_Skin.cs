@@ -58,11 +58,12 @@ namespace ETModel.Encore
         {
             base.Awake();
             unlockSlotAnim = unlockSlot.GetComponent<Animator>();
+            // UIMgr.CreateMain shows the panel right after Awake, before Start.
+            skinMgr = Game.GetMgr<EncoreSkinMgrComp>();
         }
 
         void Start()
         {
-            skinMgr = Game.GetMgr<EncoreSkinMgrComp>();
             unlock.onClick.AddListener(OnUnlock);
             Game.delegateMgr.SubAcion(this, AfterUnlocked, "AfterSkinMgrunlcoked");
             cg = unlock.GetComponent<CanvasGroup>();
@@ -91,7 +92,6 @@ namespace ETModel.Encore
 
             if(unlockOneIndex != -1)
             {
-                var gem = Game.uiMgr.Get("UI_Money").GetSub<UISub_Rock>();
                 unlockSlot.InitText(unlockOneIndex);
                 unlockSlotAnim.Play("Unlock");
             }
@@ -103,6 +103,7 @@ namespace ETModel.Encore
         public override void OnClosing()
         {
             base.OnClosing();
+            Game.delegateMgr.Fire(unlock, "SkinPanelHide");
             // On close, the selected dance is reapplied and clicked is reset to it, so a previewed
             // but unselected dance does not persist.
             skinMgr.SetDanceIndex(skinMgr.dance.selected);
@@ -112,6 +113,7 @@ namespace ETModel.Encore
         public override void OnShowing()
         {
             base.OnShowing();
+            Game.delegateMgr.Fire(unlock, "SkinPanelShow");
             money.text = skinMgr.dance.NeededCoin.ToString();
             skinMgr.current = EncoreSkinType.Dance;
             // This switch uses the type from the previous showing, because type is only updated to

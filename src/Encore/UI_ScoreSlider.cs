@@ -103,6 +103,13 @@ namespace ETModel.Encore
         public void ShowValue(int newNeed = -1)
         {
             if (newNeed > 0) need = newNeed;
+
+            // As UISub_InGameScorePanel.ShowValue shows its bar: the value so far against the need.
+            targetScore = value;
+            currentScore = score;
+            target = Mathf.Clamp01((float) value / need);
+            t?.Kill();
+            t = this.slider.DOValue(target, 0.3f).SetEase(Ease.InOutFlash);
         }
     }
 }

@@ -84,7 +84,8 @@ namespace UnityEngine
             {
                 velocity = (velocity + m_DvScaled * dt + m_DvNow) * Math.Max(0f, 1f - drag * dt);
                 angularVelocity = (angularVelocity + m_DwScaled * dt + m_DwNow) * Math.Max(0f, 1f - angularDrag * dt);
-                if (!moved) transform.position += velocity * dt;
+                // A dynamic body moved with MovePosition is placed there, then still carried by its velocity.
+                transform.position += velocity * dt;
                 float w = angularVelocity.magnitude;
                 if (w > 1e-6f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * transform.rotation;
             }

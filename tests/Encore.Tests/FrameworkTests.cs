@@ -18,8 +18,12 @@ namespace Encore.Tests
 #pragma warning disable CA2255
         [ModuleInitializer]
 #pragma warning restore CA2255
-        internal static void Init() =>
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), $"encore-tests-{Environment.ProcessId}", "playerprefs.json"));
+        internal static void Init()
+        {
+            // A FreshWorld copy of this assembly keeps the folder FreshWorld chose.
+            if (Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_PATH") == null)
+                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), $"encore-tests-{Environment.ProcessId}", "playerprefs.json"));
+        }
 
         // Starts the work on the loop's context, then runs frames until it is done.
         public static void Run(Func<UniTask> start, int maxFrames = 300)

@@ -109,7 +109,9 @@ namespace UnityEngine.EventSystems
         static GameObject Send<T>(GameObject go, Action<T> call) where T : class
         {
             var hs = Handlers<T>(go);
-            foreach (var h in hs) call(h);
+            // As Unity's event system does, a handler that throws is logged and the others still run.
+            foreach (var h in hs)
+                try { call(h); } catch (Exception ex) { Debug.LogException(ex); }
             return hs.Count > 0 ? go : null;
         }
     }
