@@ -20,12 +20,10 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         // Stand-in API: settable platform (Android by default).
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static string productName { get; set; } = "Encore";
-        public static string dataPath => AppContext.BaseDirectory;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string persistentDataPath
         {
@@ -33,15 +31,11 @@ namespace UnityEngine
         }
         public static SystemLanguage systemLanguage =>
             Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE"), true, out SystemLanguage l) ? l : SystemLanguage.English;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static bool isFocused { get; private set; } = true;
         // Stand-in API: what the code asked for.
         public static bool isPaused { get; private set; }
         public static bool quitRequested { get; private set; }
-        public static readonly List<string> OpenedUrls = new();
 
-        public static void OpenURL(string url) => OpenedUrls.Add(url);
 
         // Stand-in API: the host raises application pause/focus; every live MonoBehaviour gets the message.
         public static void SetPause(bool paused) { isPaused = paused; Broadcast("OnApplicationPause", paused); }
@@ -64,7 +58,7 @@ namespace UnityEngine
                 }
         }
 
-        internal static void ResetState() { isPaused = false; isFocused = true; quitRequested = false; OpenedUrls.Clear(); }
+        internal static void ResetState() { isPaused = false; isFocused = true; quitRequested = false; }
     }
 
     public static class Screen
@@ -78,26 +72,12 @@ namespace UnityEngine
         internal static void ResetState() { width = 1080; height = 1920; s_SafeArea = null; dpi = 440; }
     }
 
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
-    }
-
     // Input is a state the host program sets between frames; Down/Up are true during the next frame.
     public static class Input
     {
         static readonly bool[] s_Held = new bool[3];
         static readonly int[] s_DownFrame = { -1, -1, -1 }, s_UpFrame = { -1, -1, -1 };
-        static Touch[] s_Touches = Array.Empty<Touch>();
         public static Vector3 mousePosition { get; set; }
-        public static bool touchSupported => true;
-        public static bool multiTouchEnabled { get; set; } = true;
 
         public static void SetMouseButton(int button, bool pressed)
         {
@@ -105,19 +85,15 @@ namespace UnityEngine
             s_Held[button] = pressed;
             if (pressed) s_DownFrame[button] = Time.frameCount + 1; else s_UpFrame[button] = Time.frameCount + 1;
         }
-        public static void SetTouches(params Touch[] touches) => s_Touches = touches ?? Array.Empty<Touch>();
 
-        public static bool GetMouseButton(int button) => s_Held[button];
-        public static bool GetMouseButtonDown(int button) => s_DownFrame[button] == Time.frameCount;
         public static bool GetMouseButtonUp(int button) => s_UpFrame[button] == Time.frameCount;
-        public static int touchCount => s_Touches.Length;
-        public static Touch GetTouch(int index) => s_Touches[index];
-        public static Touch[] touches => (Touch[])s_Touches.Clone();
+        // No touch screen here: the pointer is the mouse.
+        public static int touchCount => 0;
 
         internal static void ResetState()
         {
             Array.Clear(s_Held); Array.Fill(s_DownFrame, -1); Array.Fill(s_UpFrame, -1);
-            s_Touches = Array.Empty<Touch>(); mousePosition = Vector3.zero;
+            mousePosition = Vector3.zero;
         }
     }
 }

@@ -202,18 +202,12 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         static double s_FixedDt = FrameTime;
         public static float fixedDeltaTime { get => (float)s_FixedDt; set => s_FixedDt = value; }
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static int frameCount { get; private set; }
         public static double timeAsDouble => s_InFixed ? s_FixedTime : s_Time;
         public static float time => (float)timeAsDouble;
         public static float deltaTime => s_InFixed ? fixedDeltaTime : (float)s_Delta;
-        public static float fixedTime => (float)s_FixedTime;
-        public static float unscaledTime => (float)s_Unscaled;
         public static float unscaledDeltaTime => frameCount > 0 ? (float)FrameTime : 0f;
         public static float realtimeSinceStartup => (float)s_Unscaled;
-        public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoad);
-        internal static double s_LevelLoad;
-        public static float smoothDeltaTime => deltaTime;
 
         internal static void Advance()
         {
@@ -232,7 +226,7 @@ namespace UnityEngine
         internal static void EndFixedStep() => s_InFixed = false;
         internal static void ResetClock()
         {
-            s_Time = s_Unscaled = s_FixedTime = s_Delta = s_LevelLoad = 0; s_InFixed = false;
+            s_Time = s_Unscaled = s_FixedTime = s_Delta = 0; s_InFixed = false;
             frameCount = 0; timeScale = 1f; s_FixedDt = FrameTime;
         }
     }

@@ -44,7 +44,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => m_Tag == t;
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         public Scene scene => isAsset ? default : SceneManager.GetActiveScene();
         internal bool isAsset { get { var t = m_Transform; while (t.m_Parent != null) t = t.m_Parent; return t.gameObject.m_IsAsset; } }
         internal bool IsLive => !m_Destroyed && activeInHierarchy && !isAsset;
@@ -168,7 +167,6 @@ namespace UnityEngine
             return null;
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             EngineLoop.s_Objects.Where(g => !g.m_Destroyed && !g.isAsset && g.activeInHierarchy && g.m_Tag == tag).ToArray();
     }

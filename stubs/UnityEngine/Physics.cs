@@ -14,15 +14,12 @@ namespace UnityEngine
         public PhysicMaterial(string name) { this.name = name; }
         public float dynamicFriction { get; set; } = 0.6f;
         public float staticFriction { get; set; } = 0.6f;
-        public float bounciness { get; set; }
     }
 
     public class Rigidbody : Component
     {
         internal Vector3 m_DvScaled, m_DvNow, m_DwScaled, m_DwNow;
         internal Vector3? m_MoveTarget;
-        internal Quaternion? m_RotTarget;
-        bool m_Sleeping;
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
@@ -33,16 +30,12 @@ namespace UnityEngine
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void MovePosition(Vector3 position) => m_MoveTarget = position;
-        public void MoveRotation(Quaternion rot) => m_RotTarget = rot;
-        public void WakeUp() => m_Sleeping = false;
-        public void Sleep() { m_Sleeping = true; velocity = angularVelocity = Vector3.zero; }
-        public bool IsSleeping() => m_Sleeping;
+        public void WakeUp() { }
 
         public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
-            m_Sleeping = false;
             switch (mode)
             {
                 case ForceMode.Force: m_DvScaled += force / mass; break;
@@ -56,7 +49,6 @@ namespace UnityEngine
         public void AddTorque(Vector3 torque, ForceMode mode)
         {
             if (isKinematic) return;
-            m_Sleeping = false;
             switch (mode)
             {
                 case ForceMode.Force: m_DwScaled += torque / mass; break;
@@ -79,7 +71,6 @@ namespace UnityEngine
         {
             bool moved = m_MoveTarget.HasValue;
             if (moved) { transform.position = m_MoveTarget.Value; m_MoveTarget = null; }
-            if (m_RotTarget.HasValue) { transform.rotation = m_RotTarget.Value; m_RotTarget = null; }
             if (!isKinematic)
             {
                 velocity = (velocity + m_DvScaled * dt + m_DvNow) * Math.Max(0f, 1f - drag * dt);
@@ -171,11 +162,8 @@ namespace UnityEngine
         public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
         public static int NameToLayer(string layerName) { int i = Array.IndexOf(s_Names, layerName); return string.IsNullOrEmpty(layerName) ? -1 : i; }
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
         // Stand-in API: the project's layer table (Unity's builtin 0-7 plus the names the game uses: PlayerBlock 8, Level 9).
-        public static void SetLayerName(int layer, string name) => s_Names[layer] = name;
         internal static void ResetNames() { Array.Clear(s_Names); Array.Copy(s_Default, s_Names, s_Default.Length); }
     }
 
@@ -183,16 +171,13 @@ namespace UnityEngine
     {
         internal static readonly List<Collider> s_Colliders = new();
         internal static readonly List<Rigidbody> s_Bodies = new();
-        static readonly bool[,] s_Ignore = new bool[32, 32];
         static Dictionary<(Collider, Collider), bool> s_Contacts = new();
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { s_Ignore[layer1, layer2] = ignore; s_Ignore[layer2, layer1] = ignore; }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_Ignore[layer1, layer2];
 
         internal static void ResetState()
         {
             s_Colliders.Clear(); s_Bodies.Clear(); s_Contacts.Clear();
-            Array.Clear(s_Ignore); LayerMask.ResetNames();
+            LayerMask.ResetNames();
         }
 
         struct Entry { public Collider col; public Rigidbody rb; public Bounds b; }
@@ -217,7 +202,7 @@ namespace UnityEngine
                 {
                     var b = live[j];
                     if ((a.rb == null && b.rb == null) || ReferenceEquals(a.rb, b.rb)) continue;
-                    if (s_Ignore[a.col.gameObject.layer & 31, b.col.gameObject.layer & 31] || !a.b.Intersects(b.b)) continue;
+                    if (!a.b.Intersects(b.b)) continue;
                     bool trigger = a.col.isTrigger || b.col.isTrigger;
                     if (!trigger && (a.rb == null || a.rb.isKinematic) && (b.rb == null || b.rb.isKinematic)) continue;
                     var key = a.col.GetInstanceID() < b.col.GetInstanceID() ? (a.col, b.col) : (b.col, a.col);

@@ -40,8 +40,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Values[key] = value;
         public static void SetString(string key, string value) => Values[key] = value ?? "";
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
         public static void Save()
         {
             var root = new JsonObject { ["int"] = new JsonObject(), ["float"] = new JsonObject(), ["string"] = new JsonObject() };
@@ -69,11 +67,8 @@ namespace UnityEngine
             Updated?.Invoke();
         }
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static int GetCount() => Values.Count;
-        public static string[] GetKeys() { var l = new List<string>(); foreach (var (k, _) in Values) l.Add(k); return l.ToArray(); }
         static string Raw(string key) => Values.TryGetPropertyValue(key, out var n) && n != null ? (n is JsonValue v && v.TryGetValue(out string s) ? s : n.ToJsonString()) : null;
         public static int GetInt(string key, int defaultValue = 0) => int.TryParse(Raw(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out var r) ? r : defaultValue;
-        public static long GetLong(string key, long defaultValue = 0) => long.TryParse(Raw(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out var r) ? r : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => float.TryParse(Raw(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var r) ? r : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Raw(key) ?? defaultValue;
         public static bool GetBool(string key, bool defaultValue = false) => Raw(key) is string s ? (bool.TryParse(s, out var b) ? b : s == "1") : defaultValue;

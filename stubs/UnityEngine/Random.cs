@@ -20,8 +20,5 @@ namespace UnityEngine
             if (max < min) return (int)(max + 1 + Next() % ((long)min - max));
             return (int)(min + Next() % ((long)max - min));
         }
-        public static Vector2 insideUnitCircle { get { float a = value * 2 * Mathf.PI, r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
-        public static Vector3 onUnitSphere { get { float z = Range(-1f, 1f), a = value * 2 * Mathf.PI, r = Mathf.Sqrt(1 - z * z); return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z); } }
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Cbrt(value);
     }
 }

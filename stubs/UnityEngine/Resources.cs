@@ -41,7 +41,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public float progress => isDone ? 1f : 0f;
         public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed
         {
             add { if (isDone) value?.Invoke(this); else m_Completed += value; }
@@ -127,8 +126,6 @@ namespace UnityEngine
             s_Pending.Add(r);
             return r;
         }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
 
         // Stand-in API for other stand-ins: completes the operation at the next frame's EarlyUpdate.
         public static void CompleteNextFrame(AsyncOperation op) => s_Pending.Add(op);

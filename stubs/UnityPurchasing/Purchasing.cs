@@ -28,7 +28,6 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition definition, string transactionID) { this.definition = definition; this.transactionID = transactionID; }
         public ProductDefinition definition { get; }
         public string transactionID { get; }
-        public bool hasReceipt => transactionID != null;
     }
 
     public static class StoreStandIn

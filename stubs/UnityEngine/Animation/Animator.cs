@@ -18,7 +18,6 @@ namespace UnityEngine
         }
         public int shortNameHash { get; }
         public int fullPathHash { get; }
-        public int nameHash => fullPathHash;
         public float normalizedTime { get; }
         public float length { get; }
         public float speed { get; }
@@ -46,7 +45,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => Values[StringToHash(name)] = value;
         public void SetFloat(string name, float value) => Values[StringToHash(name)] = value;
         public bool GetBool(string name) => Get(name) != 0;
-        public int GetInteger(string name) => (int)Get(name);
         public float GetFloat(string name) => Get(name);
         float Get(string name) => Values.TryGetValue(StringToHash(name), out var v) ? v : 0;
 

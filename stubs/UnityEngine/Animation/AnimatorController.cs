@@ -72,7 +72,6 @@ namespace UnityEngine
             set { foreach (var c in Originals) if (c && c.name == name) this[c] = value; }
         }
 
-        public int overridesCount => Originals.Length;
 
         // Every clip of the base controller, with its override or null.
         public void GetOverrides(List<KeyValuePair<AnimationClip, AnimationClip>> overrides)

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         protected List<Delegate> Calls => calls ??= new List<Delegate>();
         protected void Add(Delegate d) { if (d != null) Calls.Add(d); }
         protected void Remove(Delegate d) { int i = Calls.LastIndexOf(d); if (i >= 0) Calls.RemoveAt(i); }
-        public void RemoveAllListeners() => Calls.Clear();
         protected void Raise(Action<Delegate> call) { foreach (var d in Calls.ToArray()) call(d); }
     }
 

@@ -8,7 +8,6 @@ namespace UnityEngine
         [System.NonSerialized] Material instance;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
         public Material sharedMaterial { get => m_SharedMaterial; set { m_SharedMaterial = value; instance = null; } }
 
         // As in Unity, reading material gives this renderer its own copy of the shared material.

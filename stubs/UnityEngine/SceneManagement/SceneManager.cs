@@ -11,18 +11,13 @@ namespace UnityEngine.SceneManagement
     {
         internal string m_Name;
         public string name => m_Name;
-        public bool isLoaded => m_Name != null;
-        public int buildIndex => 0;
         public bool IsValid() => m_Name != null;
-        public GameObject[] GetRootGameObjects() =>
-            EngineLoop.s_Objects.FindAll(g => !g.m_Destroyed && !g.m_IsAsset && g.transform.parent == null).ToArray();
     }
 
     public static class SceneManager
     {
         static string s_Active = "Main";
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCount => 1;
         public static Scene GetActiveScene() => new Scene { m_Name = s_Active };
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
@@ -32,7 +27,6 @@ namespace UnityEngine.SceneManagement
             {
                 EngineLoop.DestroyScene(false);
                 s_Active = sceneName;
-                Time.s_LevelLoad = Time.timeAsDouble;
             }
             sceneLoaded?.Invoke(new Scene { m_Name = sceneName }, mode);
         }
