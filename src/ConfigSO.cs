@@ -25,12 +25,10 @@ namespace ETModel
         public List<T> configs = new List<T>();
 
         /// <summary>
-        /// Index by Id, built on first lookup and rebuilt when the row count changes.
+        /// Index by Id, built on first lookup.
         /// </summary>
         [NonSerialized]
         Dictionary<long, IConfig> dict;
-        [NonSerialized]
-        int indexedCount;
 
         public override string ConfigType => typeof(T).Name;
 
@@ -52,10 +50,9 @@ namespace ETModel
         /// </summary>
         public override bool TryGetById(int id, out IConfig config)
         {
-            if (dict == null || indexedCount != configs.Count)
+            if (dict == null)
             {
                 dict = new Dictionary<long, IConfig>();
-                indexedCount = configs.Count;
                 foreach (var item in configs)
                     dict[item.Id] = item;
             }

@@ -19,9 +19,6 @@ namespace Encore.Tests
         /// <summary>The game in a fresh world, at the main menu, its log captured.</summary>
         static void Open()
         {
-            // A PlayerPrefs file of this world alone: the test assembly's module initializer, run again as the fresh
-            // copy loads, points the setting at one file shared by the whole test process.
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(ExampleRunner.NewDataFolder(), "playerprefs.json"));
             log = new StringWriter();
             Console.SetOut(log);
             Program.Start();
