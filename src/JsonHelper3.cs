@@ -58,8 +58,7 @@ namespace ETModel
         public static T Clone<T>(T obj)
         {
             if (obj == null) return obj;
-            Type type = obj.GetType();
-            return (T)JsonSerializer.Deserialize(JsonSerializer.Serialize(obj, type, options), type, options);
+            return (T)JsonSerializer.Deserialize(ToJson(obj), obj.GetType(), options);
         }
     }
 }
