@@ -101,7 +101,7 @@ namespace Example
         {
             var ball = Make.Child(root, "Ball", new Vector3(0, 0.35f, 0));
             ball.tag = "Player";
-            var rb = Make.Add<Rigidbody>(ball, b => { b.useGravity = false; b.isKinematic = true; });
+            var rb = Make.Add<Rigidbody>(ball, b => b.isKinematic = true);
             var col = Make.Add<SphereCollider>(ball, c => c.radius = 0.5f);
             var trigger = Make.Add<SphereCollider>(ball, c => { c.radius = 0.6f; c.isTrigger = true; c.sharedMaterial = new PhysicMaterial("Ball"); });
             GameObject Follower(string name)

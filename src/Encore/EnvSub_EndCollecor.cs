@@ -4,9 +4,10 @@ using UnityEngine;
 namespace ETModel.Encore
 {
     /// <summary>
-    /// The finish collector on EndPointPrefab. The ball entering it wins the run; blocks thrown at
-    /// the finish (tag 结束仍掉) are collected once each and eaten in bites: every biteInterval at
-    /// most one "End_OnBite" event with this position, which BlockMainMgr scores and clears.
+    /// The finish collector on EndPointPrefab. The ball entering it during a run wins that run, once
+    /// per finish; blocks thrown at the finish (tag 结束仍掉) are collected once each and eaten in
+    /// bites: every biteInterval at most one "End_OnBite" event with this position, which
+    /// BlockMainMgr scores and clears.
     /// </summary>
     public class EnvSub_EndCollecor : NeeMono
     {
@@ -14,6 +15,7 @@ namespace ETModel.Encore
 
         [SerializeField] private float biteInterval = .5f;
         private float timer;
+        private bool won;
 
         private void Update()
         {
@@ -30,8 +32,11 @@ namespace ETModel.Encore
             var main = EncoreMain.instance;
             if (main && (other == main.sphereCol || other == main.sphereTrigger))
             {
-                if (Game.SingletonMgrComp.IsInGaming)
+                if (!won && Game.SingletonMgrComp.IsInGaming)
+                {
+                    won = true;
                     Game.GameProcessMgrComp.TryFire(GameProcessMgrComp.Trigger.GameWin);
+                }
                 return;
             }
             if (!other.gameObject.CompareTag("结束仍掉"))

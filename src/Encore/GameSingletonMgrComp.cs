@@ -279,6 +279,7 @@ namespace ETModel.Encore
             scoreMax = 0;
             scoreTotal = 0;
             thisLevelScoreOk = false;
+            Game.GameProcessMgrComp.isToWin = false;
         }
         /// <summary>
         /// scoreTotal is the live score and scoreMax its peak. thisFramAddedScore is the net change

@@ -29,8 +29,8 @@ namespace ETModel.Encore {
 			}
 		}
 		/// <summary>
-		/// Averages the newest count samples, walking back from the end of the list. Returns 0, not
-		/// defaultV, when there are not more than count samples.
+		/// Averages the newest count samples, walking back from the end of the list. Returns defaultV
+		/// when there are not more than count samples.
 		/// </summary>
 		public int lastFps(int count,int defaultV = 40) {
 			if (fpsList.Count > count) {
@@ -42,7 +42,7 @@ namespace ETModel.Encore {
 				}
 				return Mathf.FloorToInt(sss / count);
 			}
-			return 0;
+			return defaultV;
 		}
 		public static UISub_Fps instance;
 		public Text text;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's physics (engine replaced, no physics engine): bodies move by their velocity each fixed
-// step, forces change velocity, no gravity and no collision response; trigger/collision messages come from
-// overlapping world bounds of the colliders.
+// step, forces change velocity, gravity pulls a body with useGravity unless a static non-trigger collider holds it
+// up (no other collision response); trigger/collision messages come from overlapping world bounds of the colliders.
 using System;
 using System.Collections.Generic;
 
@@ -73,7 +73,13 @@ namespace UnityEngine
             if (moved) { transform.position = m_MoveTarget.Value; m_MoveTarget = null; }
             if (!isKinematic)
             {
-                velocity = (velocity + m_DvScaled * dt + m_DvNow) * Math.Max(0f, 1f - drag * dt);
+                var v = velocity;
+                if (useGravity)
+                {
+                    if (!Physics.HeldUp(this)) v += Physics.gravity * dt;
+                    else if (v.y < 0) v.y = 0;
+                }
+                velocity = (v + m_DvScaled * dt + m_DvNow) * Math.Max(0f, 1f - drag * dt);
                 angularVelocity = (angularVelocity + m_DwScaled * dt + m_DwNow) * Math.Max(0f, 1f - angularDrag * dt);
                 // A dynamic body moved with MovePosition is placed there, then still carried by its velocity.
                 transform.position += velocity * dt;
@@ -172,7 +178,24 @@ namespace UnityEngine
         internal static readonly List<Collider> s_Colliders = new();
         internal static readonly List<Rigidbody> s_Bodies = new();
         static Dictionary<(Collider, Collider), bool> s_Contacts = new();
+        internal static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
 
+        /// <summary>A non-trigger collider of the body overlaps a static (no body, or kinematic) non-trigger collider.</summary>
+        internal static bool HeldUp(Rigidbody rb)
+        {
+            foreach (var own in s_Colliders)
+            {
+                if (!Valid(own) || own.isTrigger || own.attachedRigidbody != rb) continue;
+                var b = own.bounds;
+                foreach (var c in s_Colliders)
+                {
+                    if (!Valid(c) || c.isTrigger) continue;
+                    var other = c.attachedRigidbody;
+                    if ((other == null || (other != rb && other.isKinematic)) && b.Intersects(c.bounds)) return true;
+                }
+            }
+            return false;
+        }
 
         internal static void ResetState()
         {

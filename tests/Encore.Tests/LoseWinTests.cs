@@ -225,12 +225,12 @@ namespace Encore.Tests
         // ---- a fall, and where the revive puts the ball ----
 
         /// <summary>
-        /// The ball runs by the road's edge (z 4.5) and drops below the floor (the stand-in has no gravity, so the test
-        /// drops it): that is a loss. The revive point is the recorder's last sample moved 2 back, with z kept 2 inside
-        /// the road's edge (roadWidth 10: 3) and y between 1 and 2.
+        /// A fast drag sideways keeps the ball going off the road, where nothing holds it up: it falls below the floor,
+        /// and that is a loss. The revive point is the recorder's last sample moved 2 back, with z kept 2 inside the
+        /// road's edge (roadWidth 10: 3) and y between 1 and 2; from there the ball drops back onto the road.
         /// </summary>
         [Fact]
-        public void AFallLosesAndTheReviveComesBackTwoBehindClampedIntoTheRoad() =>
+        public void AFallOffTheRoadLosesAndTheReviveComesBackTwoBehindOntoTheRoad() =>
             Run(nameof(FallAndReviveBody), Data(1));
 
         static void FallAndReviveBody()
@@ -238,11 +238,9 @@ namespace Encore.Tests
             StartGame();
             StartRun();
             Program.Run("frames 200");
-            Ball.position = new Vector3(Ball.position.x, Ball.position.y, 4.5f);
-            Program.Run("frames 60");
-            Assert.Equal(State.NewGaming, Now);
-            Ball.position = new Vector3(Ball.position.x, -4f, 4.5f);
-            Until(() => Now == State.GameLose_1, 30);
+            Program.Run("drag 400 0 10");
+            Until(() => Now == State.GameLose_1, 300);
+            Assert.True(Ball.position.y < -3.5f && Math.Abs(Ball.position.z) > 5);
 
             var probe = new GameObject("probe").AddComponent<NeeMono>();
             Vector3? revive = null;
@@ -252,9 +250,10 @@ namespace Encore.Tests
             Program.Run("click UI/Dynamic/UI_Process/Revive");
             Until(() => revive != null, 30);
             Assert.Equal(State.ReviveGameing, Now);
-            Assert.Equal(new Vector3(last.x - 2, 1, 3), revive.Value);
-            Assert.Equal(4.5f, last.z);
-            Assert.Equal(revive.Value.x, Ball.position.x, 0.01f);
+            Assert.Equal(new Vector3(last.x - 2, Mathf.Clamp(last.y, 1, 2), Math.Sign(last.z) * 3), revive.Value);
+            Program.Run("frames 60");
+            Assert.Equal(State.ReviveGameing, Now);
+            Assert.InRange(Ball.position.y, 0, 0.6f);
         }
 
         // ---- win or not enough score ----
@@ -289,6 +288,41 @@ namespace Encore.Tests
             Program.Run("frames 60");
             Assert.InRange(Ball.position.x, 0, 3);
             Assert.Equal("1-1", Game.GetMgr<LevelFragMgrComp>().levelCfg.fragment_1.Single());
+        }
+
+        /// <summary>
+        /// A try that met the need and then fell leaves no win to the retry: run by the road's edge (z over 4), where
+        /// it eats nothing, the retry reaches the finish short of the need (20) and ends in game over.
+        /// </summary>
+        [Fact]
+        public void ARetryThatEatsNothingEndsShortOfTheNeedAfterATryThatMetIt() => Run(nameof(RetryBody), Data(1));
+
+        static void RetryBody()
+        {
+            StartGame();
+            StartRun();
+            Until(() => Ball.position.x > 10);
+            Program.Run("drag -300 0 20");
+            Program.Run("drag 0 0 1");
+            Until(() => Ball.position.x > 53);
+            Assert.True(Game.GameProcessMgrComp.isToWin);
+            Program.Run("drag 600 0 10");
+            Until(() => Now == State.GameLose_1, 300);
+            Program.Run("frames 60");
+
+            StartRun();
+            Program.Run("frames 60");
+            foreach (var dx in new[] { -700, -300 })
+            {
+                Program.Run($"drag {dx} 0 20");
+                Program.Run("drag 0 0 1");
+            }
+            Assert.True(Ball.position.z > 4);
+            Until(() => Now == State.GameEnd);
+            Assert.Empty(EncoreMain.instance.GetComponent<EncoreSub_Composite>().compBlockList);
+            Program.Run("frames 90");
+            Assert.Contains("fb_end_state=分数不足失败", output.ToString());
+            Assert.Equal("GAME OVER", Text("UI/Dynamic/UI_Process/Title"));
         }
 
         // ---- ignored levels ----

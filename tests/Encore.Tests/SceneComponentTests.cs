@@ -71,7 +71,7 @@ namespace Encore.Tests
             Assert.Equal(" 60\n l-1", fps.text.text);
             // Too few samples: no average, nothing saved at a pause.
             int samples = fps.fpsList.Count;
-            Assert.Equal((-1, 0), (fps.averageFpsSinceStart, fps.lastFps(samples)));
+            Assert.Equal((-1, 40), (fps.averageFpsSinceStart, fps.lastFps(samples)));
             Program.Run("pause");
             Assert.Equal((false, samples), (PlayerPrefs.HasKey("Fps"), fps.fpsList.Count));
             Assert.Equal((1f, 18f), (Lwrp.renderScale, Lwrp.shadowDistance));
