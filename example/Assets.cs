@@ -396,12 +396,13 @@ namespace Example
                 s.unlockSlot = SkinSlot(Make.Child(root, "UnlockSlot", true));
                 Make.Animator(s.unlockSlot.gameObject);
                 s.unlock = Make.Button(root, "Unlock");
+                s.close = Make.Button(root, "Close");
                 Make.Add<CanvasGroup>(s.unlock.gameObject);
                 s.canUnlock = Art.Sprite("unlock_on");
                 s.cannotUnlock = Art.Sprite("unlock_off");
                 s.pool = new UISub_Skin.SlotPool { prefab = slot.GetComponent<UI_SkinSlot>(), parent = s.content.gameObject };
             });
-            SkinShop.Prefab(root, slot.GetComponent<UI_SkinSlot>());
+            SkinShop.Prefab(slot.GetComponent<UI_SkinSlot>());
             return root;
         }
 

@@ -65,8 +65,13 @@ namespace Example
                     if (!input || UIInput.Drag(input.gameObject, delta, int.Parse(a[3])) == null) Console.WriteLine("drag: no active input area");
                     break;
                 case "pause":
+                    // A device loses the focus, then pauses; on resume it unpauses, then regains the focus.
+                    Application.SetFocus(false);
+                    Application.SetPause(true);
+                    break;
                 case "resume":
-                    Application.SetPause(a[0] == "pause");
+                    Application.SetPause(false);
+                    Application.SetFocus(true);
                     break;
                 case "rate":
                     // The player's answer to the native rate prompt: 0 never, 1 later, 2 rate now.

@@ -209,6 +209,7 @@ namespace Example
                 p.slideText = Make.Text(p.slideImg.gameObject, "SlideText");
                 p.slideAnim = Make.Animator(p.slideImg.gameObject);
                 p.settingsBtn = Make.Button(process, "Settings");
+                p.skinBtn = Make.Button(process, "Skins");
                 p.audioBtn = Make.Button(Make.Child(process, "AudioGroup", true), "Audio");
                 p.shakeBtn = Make.Button(Make.Child(process, "ShakeGroup", true), "Shake");
                 p.restoreBtn = Make.Button(process, "Restore");
@@ -220,7 +221,6 @@ namespace Example
                 p.audioOn = Art.Sprite("audioOn"); p.audioOff = Art.Sprite("audioOff");
                 p.shakeOn = Art.Sprite("shakeOn"); p.shakeOff = Art.Sprite("shakeOff");
             });
-            SkinShop.MenuButton(process);
 
             var gaming = Panel(EWindowLayer.Dynamic, "UI_Gaming", true);
             Make.Add<UISub_Gaming>(gaming, g =>

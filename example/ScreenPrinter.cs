@@ -15,6 +15,8 @@ namespace Example
         /// <summary>Images the scene made as filled images (their fill amount is shown).</summary>
         public static readonly HashSet<Image> Filled = new HashSet<Image>();
 
+        static int sounds, haptics;
+
         static string F(float v) => v.ToString("0.00", CultureInfo.InvariantCulture);
 
         static string Path(Component c)
@@ -66,6 +68,11 @@ namespace Example
             // The ghosts of earlier lost tries in play (EncoreRecordPrefab copies whose object is on).
             foreach (var g in Object.FindObjectsOfType<EncoreSub_RecordMove>())
                 o.WriteLine($"ghost {Path(g)} ({F(g.transform.position.x)}, {F(g.transform.position.y)}, {F(g.transform.position.z)})");
+            // What the speaker and the vibrator gave since the previous screen.
+            var played = AudioSource.Started.Skip(sounds);
+            var felt = MoreMountains.NiceVibrations.MMVibrationManager.Haptics.Skip(haptics);
+            o.WriteLine($"sounds {(played.Any() ? string.Join(",", played) : "-")} haptics {(felt.Any() ? string.Join(",", felt) : "-")}");
+            (sounds, haptics) = (AudioSource.Started.Count, MoreMountains.NiceVibrations.MMVibrationManager.Haptics.Count);
         }
     }
 }

@@ -1,6 +1,5 @@
-// The dance shop's scene and prefab data: the main menu's shop button, the shop's close button and its slot buttons,
-// with the clicks the inspector held (the stand-in UnityEvent keeps no inspector listeners, so they are added here),
-// and the shop's lines on `screen` (the preview dance and the live camera).
+// The dance shop's prefab data: its slot buttons, with the click the inspector held (the stand-in UnityEvent keeps no
+// inspector listeners, so it is added here), and the shop's lines on `screen` (the preview dance and the live camera).
 using System.IO;
 using System.Linq;
 using Cinemachine;
@@ -14,17 +13,8 @@ namespace Example
 {
     static class SkinShop
     {
-        /// <summary>The main menu's shop button: its click opens the shop (UIType.UI_Skin), an Addressables panel.</summary>
-        public static void MenuButton(GameObject process) =>
-            Make.Button(process, "Skins").onClick.AddListener(() => Game.uiMgr.CreateMain(UIType.UI_Skin).Forget());
-
-        /// <summary>The shop prefab's close button, and the clicks of each copy of the shop and of its slots.</summary>
-        public static void Prefab(GameObject shop, UI_SkinSlot slotPrefab)
-        {
-            var close = Make.Button(shop, "Close");
-            Make.Add<SkinShopClicks>(shop, c => c.close = close);
-            Make.Add<SkinShopClicks>(slotPrefab.gameObject, c => c.slot = slotPrefab);
-        }
+        /// <summary>The click of each copy of the shop's slot.</summary>
+        public static void Prefab(UI_SkinSlot slotPrefab) => Make.Add<SkinShopClicks>(slotPrefab.gameObject, c => c.slot = slotPrefab);
 
         /// <summary>The preview runner (shown or not, its state and the dance on its win clip) and the live virtual camera.</summary>
         public static void Print(TextWriter o)
@@ -43,18 +33,13 @@ namespace Example
     }
 
     /// <summary>
-    /// Wires a prefab copy's buttons when it wakes, as Unity's persistent (inspector) listeners would: the shop's close
-    /// button closes the shop, a slot's button selects its slot (UI_SkinSlot.OnSelect).
+    /// Wires a slot copy's button when it wakes, as Unity's persistent (inspector) listener would: it selects its slot
+    /// (UI_SkinSlot.OnSelect).
     /// </summary>
     class SkinShopClicks : MonoBehaviour
     {
-        public Button close;
         public UI_SkinSlot slot;
 
-        void Awake()
-        {
-            if (close) close.onClick.AddListener(() => Game.uiMgr.Close(UIType.UI_Skin).Forget());
-            if (slot) slot.btn.onClick.AddListener(slot.OnSelect);
-        }
+        void Awake() => slot.btn.onClick.AddListener(slot.OnSelect);
     }
 }

@@ -262,6 +262,7 @@ namespace ETModel
             AddMgr<ETModel.Encore.SDK_IronSourceMgrComp>();
             AddMgr<ETModel.Encore.SDK_RateMyAppMgrComp>();
             AddMgr<ETModel.Encore.SDK_VibrationMgrComp>();
+            AddMgr<ETModel.Encore.SDK_InAppPurchase>();
             aaMgr.InitiallizeAA();
         }
 

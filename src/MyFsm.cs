@@ -54,15 +54,27 @@ namespace ETModel
             stateRef.value = anyState;
         }
 
+        private Task pendingAny = Task.CompletedTask;
+
         /// <summary>
         /// For a trigger added with AddAnyTo, moves to the any state first, so it fires from
-        /// whatever state the machine is in.
+        /// whatever state the machine is in. Such a trigger waits for the ones fired before it and
+        /// moves to the any state when its turn comes, so it still fires from there.
         /// </summary>
         public UniTask FireAnyAsync(T trigger)
         {
-            if (anyToSet.ContainsKey(trigger))
-                SetStateAsAny();
-            return StateMachineEx.ToUniTask(FireAsync(trigger));
+            if (!anyToSet.ContainsKey(trigger))
+                return StateMachineEx.ToUniTask(FireAsync(trigger));
+            var fire = FireFromAnyAsync(pendingAny, trigger);
+            pendingAny = fire.ContinueWith(_ => { }, TaskContinuationOptions.ExecuteSynchronously);
+            return StateMachineEx.ToUniTask(fire);
+        }
+
+        private async Task FireFromAnyAsync(Task before, T trigger)
+        {
+            await before;
+            SetStateAsAny();
+            await FireAsync(trigger);
         }
     }
 

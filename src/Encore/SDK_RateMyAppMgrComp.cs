@@ -85,7 +85,7 @@ namespace ETModel.Encore {
 				string yes = localizeMgr.GetByKey(19);
 				string noToRate = localizeMgr.GetByKey(20);
 				string noOnFeedback = localizeMgr.GetByKey(21);
-				string iosid = localizeMgr.GetByKey("appId");
+				string iosid = "YOUR_IOS_APP_ID";
 				// The two "no" labels are passed to RateApp in the order feedback first, then
 				// rate.
 				NativeToolkit.RateApp(title, des, yes, noOnFeedback, noToRate, iosid, AppRated);

@@ -41,6 +41,8 @@ namespace ETModel.Encore
 
         public Button settingsBtn;
 
+        public Button skinBtn;
+
         public Text title_Text;
 
         public Text title_msg;
@@ -100,6 +102,7 @@ namespace ETModel.Encore
             audioBtn.onClick.AddListener(OnMute);
             shakeBtn.onClick.AddListener(OnShake);
             reviveBtn.onClick.AddListener(OnRevive);
+            skinBtn.onClick.AddListener(OnSkin);
             restoreBtn.gameObject.SetActive(false);
             Game.delegateMgr.Sub<GameSingletonMgrComp>(this, (mgr) =>
             {
@@ -203,6 +206,12 @@ namespace ETModel.Encore
                 Game.uiMgr.CreateMain("UI_Money");
                 Game.delegateMgr.Fire("", "Interstital_Show", null);
             }
+        }
+
+        private void OnSkin()
+        {
+            Game.uiMgr.CreateMain(UIType.UI_Skin);
+            Game.delegateMgr.Fire(skinBtn, "SkinPanelShow");
         }
 
         private void OnRevive()

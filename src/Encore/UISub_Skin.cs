@@ -44,6 +44,8 @@ namespace ETModel.Encore
 
         public Button unlock;
 
+        public Button close;
+
         public Sprite canUnlock;
 
         public Sprite cannotUnlock;
@@ -65,6 +67,7 @@ namespace ETModel.Encore
         void Start()
         {
             unlock.onClick.AddListener(OnUnlock);
+            close.onClick.AddListener(OnClose);
             Game.delegateMgr.SubAcion(this, AfterUnlocked, "AfterSkinMgrunlcoked");
             cg = unlock.GetComponent<CanvasGroup>();
         }
@@ -100,10 +103,15 @@ namespace ETModel.Encore
             skinMgr.PreviewDance(true);
         }
 
+        private void OnClose()
+        {
+            Game.uiMgr.Close(UIType.UI_Skin);
+            Game.delegateMgr.Fire(close, "SkinPanelHide");
+        }
+
         public override void OnClosing()
         {
             base.OnClosing();
-            Game.delegateMgr.Fire(unlock, "SkinPanelHide");
             // On close, the selected dance is reapplied and clicked is reset to it, so a previewed
             // but unselected dance does not persist.
             skinMgr.SetDanceIndex(skinMgr.dance.selected);
@@ -113,7 +121,6 @@ namespace ETModel.Encore
         public override void OnShowing()
         {
             base.OnShowing();
-            Game.delegateMgr.Fire(unlock, "SkinPanelShow");
             money.text = skinMgr.dance.NeededCoin.ToString();
             skinMgr.current = EncoreSkinType.Dance;
             // This switch uses the type from the previous showing, because type is only updated to

@@ -223,6 +223,9 @@ namespace Encore.Tests
             // Firing into the current state enters it again.
             TestEnv.Run(() => fsm.FireAnyAsync(Tr.ToC));
             Assert.Equal(new[] { "enter C", "act C" }, log.Skip(3));
+            // One fired while another is still entering waits for it, then fires from the any state again.
+            TestEnv.Run(() => UniTask.WhenAll(fsm.FireAnyAsync(Tr.ToC), fsm.FireAnyAsync(Tr.ToC)));
+            Assert.Equal(new[] { "enter C", "act C", "enter C", "act C" }, log.Skip(5));
 
             // Only AddAnyTo triggers leave through the any state; others fire as usual.
             Assert.ThrowsAny<InvalidOperationException>(() => TestEnv.Run(() => fsm.FireAnyAsync(Tr.Go)));

@@ -450,8 +450,9 @@ namespace Encore.Tests
             var single = Game.SingletonMgrComp;
             Assert.Equal(1, single.pauseTimes);
             var summary = FB.LoggedEvents.Single(e => e.logEvent == "fb_mobile_player_prefer").parameters;
-            // The summary is logged before this pause is counted (its handler subscribed first).
-            Assert.Equal((0, 1, -1), ((int)summary["fb_pause_times"], (int)summary["fb_total_time_before_pause_section"], (int)summary["fb_rated"]));
+            // The summary is logged before this pause is counted (its handler subscribed first), and after the focus
+            // loss that comes first has restarted the time before pause.
+            Assert.Equal((0, 0, -1), ((int)summary["fb_pause_times"], (int)summary["fb_total_time_before_pause_section"], (int)summary["fb_rated"]));
             Assert.Equal(60, PlayerPrefs.GetInt("Fps"));
             Assert.Empty(UISub_Fps.instance.fpsList);
             Assert.True(PlayerPrefs.HasKey(typeof(SDK_RateMyAppMgrComp.Date).ToString()));

@@ -1,4 +1,7 @@
-// Stand-in for UnityEngine's AudioClip and AudioSource (engine replaced; see README): no sound; playback state follows game time.
+// Stand-in for UnityEngine's AudioClip and AudioSource (engine replaced; see README): no sound; playback state follows game
+// time, and the clips started are recorded.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
@@ -19,12 +22,19 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         [System.NonSerialized] float startedAt = float.NaN;
+        // Stand-in API: the names of the clips started, in order.
+        public static readonly List<string> Started = new List<string>();
+        static AudioSource() { EngineLoop.ResetHooks += () => Started.Clear(); }
 
         // Playing from Play until Stop, or until a non-looping clip has run its length at this pitch.
         public bool isPlaying =>
             !float.IsNaN(startedAt) && clip != null && (loop || (Time.time - startedAt) * Mathf.Abs(pitch) < clip.length);
 
-        public void Play() => startedAt = Time.time;
+        public void Play()
+        {
+            startedAt = Time.time;
+            Started.Add(clip ? clip.name : "-");
+        }
         public void Stop() => startedAt = float.NaN;
     }
 }
