@@ -22,9 +22,5 @@ namespace ETModel.Encore
         {
             instance = this;
         }
-
-        void OnDrawGizmos() => onDrawGizmos?.Invoke();
-
-        void OnDrawGizmosSelected() => onDrawGizmosSelected?.Invoke();
     }
 }

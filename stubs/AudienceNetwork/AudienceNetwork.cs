@@ -1,8 +1,7 @@
 // Stand-in for Facebook's Audience Network Unity SDK (namespace AudienceNetwork) (SDK replaced; see README): no network.
 // LoadAd answers at the next frame (loaded, or an error for an empty placement id); Show raises the ad's callbacks in the SDK's
-// order at the next frame; Dispose silences an ad. AudienceNetworkStandIn.Calls records every call.
+// order at the next frame; Dispose silences an ad.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace AudienceNetwork
@@ -10,26 +9,18 @@ namespace AudienceNetwork
     public enum AdSize { BANNER_HEIGHT_50, BANNER_HEIGHT_90, RECTANGLE_HEIGHT_250 }
     public enum AdPosition { CUSTOM, TOP, BOTTOM }
 
-    public static class AudienceNetworkStandIn
-    {
-        public static readonly List<string> Calls = new List<string>();
-        static AudienceNetworkStandIn() { EngineLoop.ResetHooks += () => Calls.Clear(); }
-    }
-
     // Shared life of an ad object: registered, loading, loaded (valid), shown, disposed.
     public abstract class AdBase : IDisposable
     {
         public string PlacementId { get; }
         protected bool loaded, disposed;
-        protected AdBase(string placementId) { PlacementId = placementId; Record("new"); }
-        protected void Record(string call) => AudienceNetworkStandIn.Calls.Add(GetType().Name + " " + PlacementId + " " + call);
+        protected AdBase(string placementId) { PlacementId = placementId; }
 
-        public void Register(GameObject gameObject) => Record("Register " + (gameObject ? gameObject.name : "null"));
+        public void Register(GameObject gameObject) { }
         public bool IsValid() => loaded && !disposed;
 
         public void LoadAd()
         {
-            Record("LoadAd");
             SdkQueue.NextFrame(() =>
             {
                 if (disposed) return;
@@ -41,7 +32,6 @@ namespace AudienceNetwork
 
         protected bool BeginShow()
         {
-            Record("Show");
             if (!IsValid()) return false;
             loaded = false;
             return true;
@@ -56,7 +46,6 @@ namespace AudienceNetwork
         public void Dispose()
         {
             if (disposed) return;
-            Record("Dispose");
             disposed = true;
             loaded = false;
         }
@@ -64,24 +53,13 @@ namespace AudienceNetwork
 
     public sealed class AdView : AdBase
     {
-        public AdSize Size { get; }
-        bool shown;
-        public bool Shown => shown && !disposed;
         public Action AdViewDidLoad { get; set; }
         public Action<string> AdViewDidFailWithError { get; set; }
-        public Action AdViewWillLogImpression { get; set; }
         public Action AdViewDidClick { get; set; }
 
-        public AdView(string placementId, AdSize size) : base(placementId) { Size = size; }
+        public AdView(string placementId, AdSize size) : base(placementId) { }
 
-        public bool Show(AdPosition position)
-        {
-            Record("Show " + position);
-            if (!IsValid()) return false;
-            shown = true;
-            Later(() => AdViewWillLogImpression?.Invoke());
-            return true;
-        }
+        public bool Show(AdPosition position) => IsValid();
 
         protected override void Loaded() => AdViewDidLoad?.Invoke();
         protected override void Failed(string error) => AdViewDidFailWithError?.Invoke(error);

@@ -5,9 +5,7 @@ namespace Cinemachine
 {
     public struct LensSettings
     {
-        public float FieldOfView;
         public float Dutch;
-        public static LensSettings Default => new LensSettings { FieldOfView = 40f };
     }
 
     public abstract class CinemachineComponentBase : MonoBehaviour { }
@@ -21,7 +19,7 @@ namespace Cinemachine
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
     {
-        public LensSettings m_Lens = LensSettings.Default;
+        public LensSettings m_Lens;
 
         // The camera's pipeline stage of type T, made on first request (Unity keeps it on a hidden child).
         public T GetCinemachineComponent<T>() where T : CinemachineComponentBase

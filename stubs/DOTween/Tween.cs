@@ -14,13 +14,13 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    // Started at its first step (the start value is read then, after the delay); advanced at each frame's
+    // Started at its first step (the start value is read then); advanced at each frame's
     // EngineLoop.AfterUpdate by Time.deltaTime; OnUpdate after each step, OnComplete once at the end, then killed.
     // A tween whose target is a destroyed UnityEngine.Object stops.
     public abstract class Tween
     {
         internal object target;
-        internal float duration, delay;
+        internal float duration;
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onUpdate, onComplete;
         internal bool active = true;
@@ -49,7 +49,6 @@ namespace DG.Tweening
         {
             if (!active) return false;
             if (target is UnityEngine.Object o && o == null) { active = false; return false; }
-            if (delay > 0) { delay -= dt; if (delay > 1e-5f) return true; dt = Math.Max(0f, -delay); delay = 0; }
             if (!started) { started = true; Startup(); }
             elapsed += dt;
             bool end = duration <= 0 || elapsed + 1e-5 >= duration;
@@ -149,7 +148,6 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
     }

@@ -9,22 +9,19 @@ namespace Sirenix.OdinInspector
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public sealed class TabGroupAttribute : Attribute
     {
-        public TabGroupAttribute(string tab) { TabName = tab; }
-        public string TabName { get; }
+        public TabGroupAttribute(string tab) { }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
     public sealed class PropertyTooltipAttribute : Attribute
     {
-        public PropertyTooltipAttribute(string tooltip) { Tooltip = tooltip; }
-        public string Tooltip { get; }
+        public PropertyTooltipAttribute(string tooltip) { }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
     public sealed class GUIColorAttribute : Attribute
     {
-        public GUIColorAttribute(float r, float g, float b, float a = 1f) { Color = new UnityEngine.Color(r, g, b, a); }
-        public UnityEngine.Color Color { get; }
+        public GUIColorAttribute(float r, float g, float b, float a = 1f) { }
     }
 }
 

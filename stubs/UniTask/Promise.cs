@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace UniRx.Async.Internal
@@ -54,18 +52,6 @@ namespace UniRx.Async.Internal
 
         public void LogFault() { if (state == 2) Debug.LogException(error.SourceException); }
 
-        public Task<T> ToTask<T>(Func<T> result)
-        {
-            var tcs = new TaskCompletionSource<T>();
-            OnCompleted(() =>
-            {
-                if (state == 3) tcs.TrySetCanceled();
-                else if (state == 2) tcs.TrySetException(error.SourceException);
-                else tcs.TrySetResult(result());
-            });
-            return tcs.Task;
-        }
-
         // Completes target through onSuccess once all sources succeed, or with the first fault/cancellation once all end.
         public static void WhenAll(Promise[] sources, Promise target, Action onSuccess)
         {
@@ -82,23 +68,6 @@ namespace UniRx.Async.Internal
                 if (s == null) One(null); else s.OnCompleted(() => One(s));
             }
             One(null);
-        }
-
-        // Completes target when the Task ends: inline when it ends on the loop thread, else posted to the loop's context.
-        public static void FromTask(Task task, Promise target, Action onSuccess)
-        {
-            void Done()
-            {
-                if (task.IsCanceled) target.SetException(new TaskCanceledException(task));
-                else if (task.IsFaulted) target.SetException(task.Exception.InnerExceptions.Count == 1 ? task.Exception.InnerException : task.Exception);
-                else onSuccess();
-            }
-            if (task.IsCompleted) { Done(); return; }
-            task.GetAwaiter().UnsafeOnCompleted(() =>
-            {
-                if (SynchronizationContext.Current == EngineLoop.Context) Done();
-                else EngineLoop.Context.Post(_ => Done(), null);
-            });
         }
     }
 

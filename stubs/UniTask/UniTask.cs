@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Threading.Tasks;
 using UniRx.Async.CompilerServices;
 using UniRx.Async.Internal;
 using UnityEngine;
@@ -20,11 +19,9 @@ namespace UniRx.Async
         internal UniTask(Promise promise) { this.promise = promise; }
 
         public static UniTask CompletedTask => default;
-        public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(value);
 
         public bool IsCompleted => promise == null || promise.IsCompleted;
         public Awaiter GetAwaiter() => new Awaiter(promise);
-        public Task AsTask() => promise == null ? Task.CompletedTask : promise.ToTask(() => true);
 
         public UniTask<bool> SuppressCancellationThrow()
         {
@@ -114,7 +111,6 @@ namespace UniRx.Async
         public bool IsCompleted => promise == null || promise.IsCompleted;
         public T Result => promise == null ? result : promise.GetResult();
         public Awaiter GetAwaiter() => new Awaiter(this);
-        public Task<T> AsTask() => promise == null ? Task.FromResult(result) : promise.ToTask(promise.GetResult);
 
         public static implicit operator UniTask(UniTask<T> task) => new UniTask(task.promise);
 
@@ -140,30 +136,10 @@ namespace UniRx.Async
         }
     }
 
-    // Fire-and-forget task type: an exception thrown by an async UniTaskVoid method goes to Debug.LogException (an error log, kept in EngineLoop.Errors).
+    // Fire-and-forget task type: an exception thrown by an async UniTaskVoid method goes to Debug.LogException (an error log).
     [AsyncMethodBuilder(typeof(AsyncUniTaskVoidMethodBuilder))]
     public readonly struct UniTaskVoid
     {
         public void Forget() { }
-    }
-
-    public static class UniTaskExtensions
-    {
-        // Continues when the Task ends; a Task ending off the loop thread is handed over through the loop's SynchronizationContext.
-        public static UniTask AsUniTask(this Task task)
-        {
-            if (task.Status == TaskStatus.RanToCompletion) return default;
-            var p = new Promise();
-            Promise.FromTask(task, p, () => p.SetResult());
-            return new UniTask(p);
-        }
-
-        public static UniTask<T> AsUniTask<T>(this Task<T> task)
-        {
-            if (task.Status == TaskStatus.RanToCompletion) return new UniTask<T>(task.Result);
-            var p = new Promise<T>();
-            Promise.FromTask(task, p, () => p.SetResult(task.Result));
-            return new UniTask<T>(p);
-        }
     }
 }

@@ -12,16 +12,10 @@ namespace UnityEngine
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => LogException(exception, null);
-        public static void LogException(Exception exception, Object context)
-        {
-            lock (EngineLoop.Errors) EngineLoop.Errors.Add(exception);
-            Console.Error.WriteLine("Exception: " + exception);
-        }
+        public static void LogException(Exception exception, Object context) => Console.Error.WriteLine("Exception: " + exception);
         public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
     }
 }

@@ -18,10 +18,7 @@ namespace UnityEngine
 
         public static event Action EarlyUpdate;
         public static event Action AfterUpdate;
-        public static event Action EndOfFrame;
         public static event Action ResetHooks;
-        // Stand-in API: every exception the loop caught and logged (messages, coroutines, posted continuations).
-        public static readonly List<Exception> Errors = new();
         public static SynchronizationContext Context => s_Context;
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
@@ -47,7 +44,6 @@ namespace UnityEngine
             Raise(AfterUpdate);
             ForEachBehaviour(mb => { if (mb.m_Started) mb.Send("LateUpdate"); });
             RunCoroutines(1);
-            Raise(EndOfFrame);
             FlushDestroys();
         }
 
@@ -73,22 +69,9 @@ namespace UnityEngine
 
         internal static void Register(Component c)
         {
-            if (c is MonoBehaviour mb)
-            {
-                int order = Order(mb.GetType()), i = s_Behaviours.Count;
-                while (i > 0 && Order(s_Behaviours[i - 1].GetType()) > order) i--;
-                s_Behaviours.Insert(i, mb);
-            }
+            if (c is MonoBehaviour mb) s_Behaviours.Add(mb);
             else if (c is Collider col) Physics.s_Colliders.Add(col);
             else if (c is Rigidbody rb) Physics.s_Bodies.Add(rb);
-        }
-
-        static readonly Dictionary<Type, int> s_Order = new();
-        static int Order(Type t)
-        {
-            if (!s_Order.TryGetValue(t, out int o))
-                s_Order[t] = o = (Attribute.GetCustomAttribute(t, typeof(DefaultExecutionOrder)) as DefaultExecutionOrder)?.order ?? 0;
-            return o;
         }
 
         internal static void ScheduleDestroy(Object obj, float delay) => s_PendingDestroy.Add((obj, Time.timeAsDouble + delay));
@@ -171,7 +154,6 @@ namespace UnityEngine
             Screen.ResetState();
             SceneManagement.SceneManager.ResetState();
             Raise(ResetHooks);
-            Errors.Clear();
         }
 
         sealed class LoopContext : SynchronizationContext

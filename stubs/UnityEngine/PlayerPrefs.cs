@@ -66,12 +66,10 @@ namespace UnityEngine
             s_Values = Load();
             Updated?.Invoke();
         }
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         static string Raw(string key) => Values.TryGetPropertyValue(key, out var n) && n != null ? (n is JsonValue v && v.TryGetValue(out string s) ? s : n.ToJsonString()) : null;
         public static int GetInt(string key, int defaultValue = 0) => int.TryParse(Raw(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out var r) ? r : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => float.TryParse(Raw(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var r) ? r : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Raw(key) ?? defaultValue;
-        public static bool GetBool(string key, bool defaultValue = false) => Raw(key) is string s ? (bool.TryParse(s, out var b) ? b : s == "1") : defaultValue;
         internal static void ResetState() { s_Values = null; Updated = null; }
     }
 }

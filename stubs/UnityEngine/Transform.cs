@@ -1,13 +1,11 @@
 // Stand-in for UnityEngine's Transform (engine replaced; real hierarchy and world/local maths).
-using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum Space { World = 0, Self = 1 }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 m_LocalPosition;
         internal Quaternion m_LocalRotation = Quaternion.identity;
@@ -98,12 +96,6 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null) return;
-            var list = m_Parent.m_Children; list.Remove(this);
-            list.Insert(Math.Clamp(index, 0, list.Count), this);
-        }
         public Transform Find(string path)
         {
             var t = this;
@@ -117,7 +109,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
         internal void CopyTo(Transform d)
         {

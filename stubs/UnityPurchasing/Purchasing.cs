@@ -14,20 +14,9 @@ namespace UnityEngine.Purchasing
         UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
     }
 
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-
-    public class ProductDefinition
-    {
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
-        public string id { get; }
-        public ProductType type { get; }
-    }
-
     public class Product
     {
-        internal Product(ProductDefinition definition, string transactionID) { this.definition = definition; this.transactionID = transactionID; }
-        public ProductDefinition definition { get; }
-        public string transactionID { get; }
+        internal Product() { }
     }
 
     public static class StoreStandIn
@@ -61,7 +50,7 @@ namespace UnityEngine.Purchasing
             StoreStandIn.Purchases.Add(productID);
             bool paid = StoreStandIn.PaysForTest;
             var reason = StoreStandIn.FailureReason;
-            var product = new Product(new ProductDefinition(productID, ProductType.NonConsumable), paid ? Guid.NewGuid().ToString("N") : null);
+            var product = new Product();
             SdkQueue.NextFrame(() =>
             {
                 foreach (var o in Object.FindObjectsOfType(typeof(IAPButton)))

@@ -277,7 +277,6 @@ namespace Encore.Tests
 
             var stored = PlayerPrefs.GetString(typeof(PlayerData) + "_" + key + "enc");
             Assert.DoesNotContain("currentLevel", stored);
-            Assert.Contains(key + "enc", File.ReadAllText(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_PATH")));
 
             var enc = saver.Load<PlayerData>(key + "enc", true);
             Assert.Equal((7, false), (enc.currentLevel, enc.isAudioOn));

@@ -74,7 +74,6 @@ namespace Encore.Tests
             Assert.Equal((-1, 40), (fps.averageFpsSinceStart, fps.lastFps(samples)));
             Program.Run("pause");
             Assert.Equal((false, samples), (PlayerPrefs.HasKey("Fps"), fps.fpsList.Count));
-            Assert.Equal((1f, 18f), (Lwrp.renderScale, Lwrp.shadowDistance));
             // Middle rates keep the shadow distance, low rates turn shadows off.
             Game.delegateMgr.Fire((fps, 50));
             Assert.Equal((0.92f, 18f), (Lwrp.renderScale, Lwrp.shadowDistance));

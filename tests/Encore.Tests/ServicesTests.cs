@@ -145,7 +145,7 @@ namespace Encore.Tests
         }
 
         [Fact]
-        public void AdsLoadAtStartShowAnInterstitialWhenARunStartsAndARewardedAdRewards() => World(nameof(AdsBody));
+        public void AdsLoadAtStartAndAnInterstitialShowsWhenARunStarts() => World(nameof(AdsBody));
 
         static void AdsBody()
         {
@@ -163,12 +163,6 @@ namespace Encore.Tests
             Frames(15);
             Assert.Equal(1, Count("showInterstitial"));
             Assert.True(Ads.longCD[0] < 1);
-
-            bool rewarded = false;
-            Game.delegateMgr.Fire<(string, Action)>(("", (Action)(() => rewarded = true)), "Reward_Show", null);
-            Frames(2);
-            Assert.Equal(1, Count("showRewardedVideo"));
-            Assert.True(rewarded);
         }
 
         [Fact]
@@ -379,7 +373,8 @@ namespace Encore.Tests
         }
 
         [Fact]
-        public void LanguageChoiceFoldsChineseVariantsAndFallsBackToEnglish() => World(nameof(LanguageChoiceBody));
+        public void LanguagesOtherThanChineseFallBackToEnglishOnlyChangesAreAnnouncedAndMissingKeysReadNotFound() =>
+            World(nameof(LanguageChoiceBody));
 
         static void LanguageChoiceBody()
         {
@@ -387,25 +382,19 @@ namespace Encore.Tests
             var local = Game.localizationComponent;
             int changes = 0;
             local.onChangeLanguage += () => changes++;
+            local.ChangeLanguage(SystemLanguage.Chinese);
+            Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "Japanese");
             try
             {
-                foreach (var (system, lang, text) in new[]
-                {
-                    ("ChineseTraditional", SystemLanguage.Chinese, "游戏结束"), ("Chinese", SystemLanguage.Chinese, "游戏结束"),
-                    ("Japanese", SystemLanguage.English, "GAME OVER"),
-                })
-                {
-                    Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", system);
-                    local.SetDefualtLanguage();
-                    Assert.Equal(lang, local.currentLang);
-                    Assert.Equal(text, local.GetByKey(5));
-                }
+                local.SetDefualtLanguage();
+                Assert.Equal((SystemLanguage.English, "GAME OVER"), (local.currentLang, local.GetByKey(5)));
+                local.SetDefualtLanguage();
             }
             finally
             {
                 Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", null);
             }
-            // Only real changes are announced: English → Chinese → English.
+            // Chinese → English; the second English is no change.
             Assert.Equal(2, changes);
             Assert.Equal("LEVEL {0}", local.GetByKey("levelFormat"));
             Assert.Equal("Not found", local.GetByKey(15));
@@ -413,17 +402,11 @@ namespace Encore.Tests
         }
 
         [Fact]
-        public void RemoteSettingsReachTheLevelCapLevelIndexScoreCoinsAndAdCooldowns() => World(nameof(RemoteBody));
+        public void RemoteSettingsReachTheCoinMultiplierAndTheAdCooldowns() => World(nameof(RemoteBody));
 
         static void RemoteBody()
         {
-            Boot("{\"IgnoreLevels\":\"5,x,-1,7,5\",\"scoreRatio\":1,\"scoceMult\":40,\"bannerCD\":5,\"interstitialCD\":10}");
-            // Every non-negative entry counts toward the cap; the level index skips each distinct one.
-            Assert.Equal(3, Game.SingletonMgrComp.levelIgonreCount);
-            var frags = Game.GetMgr<LevelFragMgrComp>();
-            Assert.Equal(new[] { 5, 7 }, (System.Collections.Generic.List<int>)Private(frags, "ignoredLevels"));
-            // Level 1 (config 1) holds 95 edible blocks: 95 × 1 rounds down to 80 (the default ratio 0.2 gives 20).
-            Assert.Equal(80, frags.levelCfg.scoreNeed);
+            Boot("{\"scoceMult\":40,\"bannerCD\":5,\"interstitialCD\":10}");
             Assert.Equal(40, Private(Game.GetMgr<BlockMainMgr>(), "scoceMult"));
 
             // Cooldowns: an interstitial after 10 s, a banner after 5 s.

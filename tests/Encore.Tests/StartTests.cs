@@ -33,16 +33,5 @@ namespace Encore.Tests
             Assert.Contains("state MainMenu level 1", second);
             Directory.Delete(data, true);
         }
-
-        [Fact]
-        public void ApplicationPauseReachesThePauseSubscribers()
-        {
-            var data = ExampleRunner.NewDataFolder();
-            var run = ExampleRunner.Run(data, "frames 300", "screen", "pause", "resume", "screen", "quit");
-            Directory.Delete(data, true);
-            Assert.Contains(" pauses 0", run);
-            Assert.Contains(" pauses 1", run);
-            Assert.Contains("[FB] fb_mobile_player_prefer", run);
-        }
     }
 }

@@ -44,7 +44,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => Values[StringToHash(name)] = value ? 1 : 0;
         public void SetInteger(string name, int value) => Values[StringToHash(name)] = value;
         public void SetFloat(string name, float value) => Values[StringToHash(name)] = value;
-        public bool GetBool(string name) => Get(name) != 0;
         public float GetFloat(string name) => Get(name);
         float Get(string name) => Values.TryGetValue(StringToHash(name), out var v) ? v : 0;
 

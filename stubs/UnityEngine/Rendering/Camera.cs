@@ -1,11 +1,9 @@
-// Stand-in for UnityEngine's Camera (engine replaced; see README): a pinhole (or orthographic) mapping between world, viewport and screen from the camera's transform, field of view and Screen size.
+// Stand-in for UnityEngine's Camera (engine replaced; see README): a pinhole mapping between world, viewport and screen from the camera's transform, field of view and Screen size.
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
         public float[] layerCullDistances { get; set; } = new float[32];
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
@@ -22,10 +20,10 @@ namespace UnityEngine
             }
         }
 
-        // Half extents of the view at distance 1 (perspective) or in world units (orthographic).
+        // Half extents of the view at the given depth.
         Vector2 HalfExtents(float depth)
         {
-            float h = orthographic ? orthographicSize : depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float h = depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector2(h * aspect, h);
         }
 
