@@ -5,9 +5,7 @@ using System.Linq;
 using Cinemachine;
 using ETModel;
 using ETModel.Encore;
-using UniRx.Async;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Example
 {
