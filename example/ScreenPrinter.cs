@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using ETModel;
 using ETModel.Encore;
+using MoreMountains.NiceVibrations;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -70,9 +71,9 @@ namespace Example
                 o.WriteLine($"ghost {Path(g)} ({F(g.transform.position.x)}, {F(g.transform.position.y)}, {F(g.transform.position.z)})");
             // What the speaker and the vibrator gave since the previous screen.
             var played = AudioSource.Started.Skip(sounds);
-            var felt = MoreMountains.NiceVibrations.MMVibrationManager.Haptics.Skip(haptics);
+            var felt = MMVibrationManager.Haptics.Skip(haptics);
             o.WriteLine($"sounds {(played.Any() ? string.Join(",", played) : "-")} haptics {(felt.Any() ? string.Join(",", felt) : "-")}");
-            (sounds, haptics) = (AudioSource.Started.Count, MoreMountains.NiceVibrations.MMVibrationManager.Haptics.Count);
+            (sounds, haptics) = (AudioSource.Started.Count, MMVibrationManager.Haptics.Count);
         }
     }
 }

@@ -54,6 +54,15 @@ namespace Encore.Tests
             Until(() => Now == State.NewGaming);
         }
 
+        /// <summary>Steers between the two middle lanes (two blocks a row) over level 1's first two pieces.</summary>
+        static void RunBetweenTheMiddleLanes()
+        {
+            Until(() => Ball.position.x > 10);
+            Program.Run("drag -300 0 20");
+            Program.Run("drag 0 0 1");
+            Until(() => Ball.position.x > 53);
+        }
+
         static StringWriter output;
 
         static void StartGame()
@@ -151,10 +160,7 @@ namespace Encore.Tests
         {
             StartGame();
             StartRun();
-            Until(() => Ball.position.x > 10);
-            Program.Run("drag -300 0 20");
-            Program.Run("drag 0 0 1");
-            Until(() => Ball.position.x > 53);
+            RunBetweenTheMiddleLanes();
             Program.Run("drag 300 0 20");
             Program.Run("drag 0 0 1");
             var frags = Game.GetMgr<LevelFragMgrComp>();
@@ -301,10 +307,7 @@ namespace Encore.Tests
         {
             StartGame();
             StartRun();
-            Until(() => Ball.position.x > 10);
-            Program.Run("drag -300 0 20");
-            Program.Run("drag 0 0 1");
-            Until(() => Ball.position.x > 53);
+            RunBetweenTheMiddleLanes();
             Assert.True(Game.GameProcessMgrComp.isToWin);
             Program.Run("drag 600 0 10");
             Until(() => Now == State.GameLose_1, 300);
