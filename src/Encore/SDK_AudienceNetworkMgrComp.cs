@@ -218,6 +218,7 @@ namespace ETModel.Encore
             {
                 obj = new GameObject("Banner");
                 obj.transform.SetParent(this.gameObject.transform);
+                binderDict.Add(key, obj);
             }
 
             banner.Register(obj);
@@ -282,6 +283,7 @@ namespace ETModel.Encore
             {
                 obj = new GameObject("interstitial");
                 obj.transform.SetParent(this.gameObject.transform);
+                binderDict.Add(key, obj);
             }
 
             interstitial.Register(obj);
@@ -349,6 +351,7 @@ namespace ETModel.Encore
 
             if (interstitial != null && interstitial.IsValid() && !isDisposedArr[0])
             {
+                longCD[0] = 0;
                 interstitial?.Show();
             }
             else
@@ -382,10 +385,12 @@ namespace ETModel.Encore
             {
                 obj = new GameObject("Rewards");
                 obj.transform.SetParent(this.gameObject.transform);
+                binderDict.Add(key, obj);
             }
 
             // The callback is stored per key, so Check and Rewarded_Destroyed can reload the
-            // rewarded ad with the same reward.
+            // rewarded ad with the same reward; Reward_Show puts its own reward there, and the
+            // completed video grants the one stored.
             rewardDict[key] = rewards;
             rewarded.Register(obj);
             rewarded.RewardedVideoAdDidLoad = (() =>
@@ -417,7 +422,7 @@ namespace ETModel.Encore
             rewarded.RewardedVideoAdComplete = (() =>
             {
                 Debug.Log("奖励 video ad Complete");
-                rewards?.Invoke();
+                rewardDict[key]?.Invoke();
             });
             rewarded.LoadAd();
 
@@ -428,6 +433,7 @@ namespace ETModel.Encore
 
             if (rewarded != null&& rewarded.IsValid()&&!isDisposedArr[2])
             {
+                rewardDict[_remoteConfig.RewardedAd] = rewards;
                 rewarded?.Show();
             }
             else

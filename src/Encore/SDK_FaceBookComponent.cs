@@ -90,6 +90,7 @@ namespace ETModel.Encore
             {
                 // Signal an app activation App Event
                 FB.ActivateApp();
+                isInited = true;
             }
             else
             {
@@ -99,7 +100,8 @@ namespace ETModel.Encore
         }
 
         /// <summary>
-        /// isInited is set here, after Init completes.
+        /// isInited is set here, after Init completes (or in Awake when the SDK was already
+        /// initialized).
         /// </summary>
         private void InitCallback()
         {

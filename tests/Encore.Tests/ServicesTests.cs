@@ -273,6 +273,35 @@ namespace Encore.Tests
             Assert.Equal(Game.GameProcessMgrComp.isToWin ? "胜利" : "分数不足失败", end["fb_end_state"]);
             Assert.Equal(1, end["fb_level_tried_totally"]);
             Assert.Contains("[FB] fb_mobile_level_start {fb_lvl_level=1, fb_lvl_showlevel=1}", log.ToString());
+
+            // A component that awakes with the SDK already initialized logs too.
+            var again = new GameObject("FB").AddComponent<SDK_FaceBookComponent>();
+            again.LogAppEvent("again");
+            Assert.Equal("again", FB.LoggedEvents.Last().logEvent);
+        }
+
+        [Fact]
+        public void AudienceNetworkShowsRestartTheCooldownAndGrantTheRewardOfTheShow() => World(nameof(AudienceNetworkBody));
+
+        static void AudienceNetworkBody()
+        {
+            Boot();
+            var an = new GameObject("AN").AddComponent<SDK_AudienceNetworkMgrComp>();
+            an.GetType().GetMethod("OnConfigDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(an, new object[] { Game.GetMgr<ConfigMgr>() });
+            Frames(40);
+            Player.currentLevel = 3;
+            Game.SingletonMgrComp.levelPassed = 1;
+            an.longCD[0] = 60;
+            an.Interstital_Show();
+            Assert.Equal(0, an.longCD[0]);
+
+            int loaded = 0, shown = 0;
+            an.shortCD[2] = 5;
+            an.Rewared_Load(false, () => loaded++);
+            Frames(2);
+            an.Reward_Show(() => shown++);
+            Frames(2);
+            Assert.Equal((0, 1), (loaded, shown));
         }
 
         [Fact]
