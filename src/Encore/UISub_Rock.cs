@@ -28,9 +28,9 @@ namespace ETModel.Encore
 
             protected override UI_Rock CreateInstance()
             {
-                // The lookup runs only while parent is unset, and the result is kept for later
-                // instances.
-                parent = parent ?? GameObject.Find("PoolParent");
+                // The lookup runs only while parent is unset or destroyed, and the result is kept
+                // for later instances.
+                parent = parent ? parent : GameObject.Find("PoolParent");
                 return Instantiate(prefab, parent.transform);
             }
         }

@@ -123,9 +123,7 @@ namespace ETModel.Encore
             base.OnShowing();
             money.text = skinMgr.dance.NeededCoin.ToString();
             skinMgr.current = EncoreSkinType.Dance;
-            // This switch uses the type from the previous showing, because type is only updated to
-            // skinMgr.current below it.
-            switch (type)
+            switch (skinMgr.current)
             {
                 case EncoreSkinType.Dance:
                     unlock.gameObject.SetActive(!skinMgr.dance.IsAllUnlocked);

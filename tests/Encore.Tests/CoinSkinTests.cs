@@ -132,6 +132,44 @@ namespace Encore.Tests
         }
 
         [Fact]
+        public void ReopenedAfterAnotherTabTheShopRefreshesTheUnlockButtonForTheCoins() => FreshWorld.Run(typeof(CoinSkinTests), nameof(ReopenBody));
+
+        static void ReopenBody()
+        {
+            Open();
+            Program.Run("click UI/Dynamic/UI_Process/Skins");
+            Program.Run("frames 30");
+            var shop = Game.uiMgr.Get(UIType.UI_Skin).GetSub<UISub_Skin>();
+            Assert.False(shop.unlock.interactable);
+            // The skin tab (the tab's click calls ChangeType), then the shop closes and the price comes in.
+            shop.ChangeType((int)EncoreSkinType.SKin);
+            Program.Run($"click {Shop}/Close");
+            Program.Run("frames 30");
+            Wallet.AddAmount(Money.EType.Coin, Skins.dance.NeededCoin);
+            Program.Run("click UI/Dynamic/UI_Process/Skins");
+            Program.Run("frames 30");
+            Assert.True(shop.unlock.interactable);
+            Assert.Equal(shop.canUnlock, shop.unlock.image.sprite);
+        }
+
+        [Fact]
+        public void CoinsFlyFromThePoolParentWhenTheCountersPoolParentIsGone() => FreshWorld.Run(typeof(CoinSkinTests), nameof(GoneParentBody));
+
+        static void GoneParentBody()
+        {
+            Open();
+            Program.Run("click UI/Dynamic/UI_Process/SlideImg");
+            Program.Run("frames 30");
+            var counter = Game.uiMgr.Get("UI_Money").GetSub<UISub_Rock>();
+            // The pool's parent reads as null to the engine (destroyed), so the coin looks up the scene's PoolParent.
+            var gone = new GameObject("Gone");
+            UnityEngine.Object.DestroyImmediate(gone);
+            counter.pool.parent = gone;
+            counter.NewWorldImageAnimation(Vector3.zero);
+            Assert.True(counter.pool.parent == GameObject.Find("PoolParent"));
+        }
+
+        [Fact]
         public void ThePriceGrowsWithEachUnlockUpToItsCap()
         {
             var dance = new UnLock { baseCoin = 100, incCoin = 50, maxCoin = 250, boArr = new[] { true, false, false, false, false } };
