@@ -78,6 +78,9 @@ namespace ETModel.Encore
             if (co != null)
             {
                 StopCoroutine(co);
+                // A count stopped while running never reaches its end, so the next one starts from
+                // what it showed.
+                currentScore = score;
             }
             // Stop any running counter first, so only one coroutine writes the label at a time.
             co = StartCoroutine(ScoreCounter(1));
@@ -107,7 +110,7 @@ namespace ETModel.Encore
             base.OnShowing();
 
             targetScore = Game.GetMgr<PlayerMoneyMgrComp>().moneyDict[Money.EType.Coin].curCount;
-            amountLabel.text = string.Format("{0}", targetScore);
+            amountLabel.text = string.Format("{0}", currentScore);
             if (co != null)
             {
                 StopCoroutine(co);
@@ -143,6 +146,7 @@ namespace ETModel.Encore
             }
             // This becomes the start value of the next count.
             currentScore = score;
+            co = null;
         }
     }
 }
