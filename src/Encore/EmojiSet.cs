@@ -70,7 +70,7 @@ namespace ETModel.Encore
             int rnd = Random.Range(0, ars.Length);
             if (currentParticle != null)
             {
-                Destroy(currentParticle);
+                Destroy(currentParticle.gameObject);
             }
 
             // Spawns at the rb's x plus offset and its z, with a fixed height of 0.1.
@@ -92,7 +92,7 @@ namespace ETModel.Encore
             {
                 if (currentParticle != null)
                 {
-                    Destroy(currentParticle);
+                    Destroy(currentParticle.gameObject);
                 }
 
                 Vector3 position = new Vector3(EncoreMain.instance.rb.position.x + offset, 0.1f, EncoreMain.instance.rb.position.z);

@@ -95,16 +95,16 @@ namespace ETModel.Encore
             SDK_VibrationMgrComp.Shake(SDK_VibrationMgrComp.EHapticTypes.HeavyImpact);
             // A copy of the block group is what blows apart; the live group stays as it is, and
             // the copy is destroyed after 5 seconds or earlier on revive or new game.
-            explodeTran = Instantiate(encoreMain.compGroup, encoreMain.transform.parent);
+            var copy = explodeTran = Instantiate(encoreMain.compGroup, encoreMain.transform.parent);
             explodeTran.gameObject.SetActive(true);
             foreach (var block in explodeTran.GetComponentsInChildren<BlockMain>())
             {
                 IESoLittle(block);
             }
             await UniTask.Delay(TimeSpan.FromSeconds(5));
-            if (explodeTran != null)
+            if (copy != null)
             {
-                Destroy(explodeTran.gameObject);
+                Destroy(copy.gameObject);
             }
         }
 

@@ -27,6 +27,7 @@ namespace ETModel.Encore
             tempRotate = Quaternion.identity;
             move = encoreMain.GetComponent<EncoreSub_Move>();
             targetRotate = Quaternion.identity;
+            last = cLast = rb.position;
             if (!isRecord)
             {
                 Game.delegateMgr.Sub<AllDelegate.GameEndUIPop>(this, OnEndPop);
@@ -88,7 +89,7 @@ namespace ETModel.Encore
             last = rb.position;
             // The roll angle follows distance travelled; dividing by the 1.5th root of scale makes
             // a bigger ball turn more slowly.
-            Vector3 offset = -540f * targetSpeed / 3.1415927f / MathfHelper.Root(transform.localScale.x, 1.5f) * Time.fixedDeltaTime;
+            Vector3 offset = -540f * targetSpeed / 3.1415927f / MathfHelper.Root(transform.localScale.x, 1.5f) * Time.deltaTime;
             encoreMain.skinMesh.Rotate(new Vector3(-offset.z, 0, offset.x), Space.World);
             encoreMain.skinMesh.localScale = transform.localScale;
             // The runner shrinks as playerDistance grows relative to the base of 0.65, so it keeps
@@ -123,7 +124,6 @@ namespace ETModel.Encore
                 : move.z最大速度;
             if (Game.SingletonMgrComp.IsInGaming)
             {
-                tempRotate = Quaternion.Lerp(tempRotate, targetRotate, lerpSmoother * Time.deltaTime);
                 if (playerAnim)
                 {
                     // Below 0.1 the runner stands still; otherwise the speed starts at 0.5 and

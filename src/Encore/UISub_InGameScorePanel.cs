@@ -77,6 +77,7 @@ namespace ETModel.Encore
             if (v2 <= 0.01f)
             {
                 slider2.gameObject.SetActive(false);
+                t2?.Kill();
                 slider2.value = 0;
                 return;
             }
