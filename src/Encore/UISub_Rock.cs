@@ -28,9 +28,9 @@ namespace ETModel.Encore
 
             protected override UI_Rock CreateInstance()
             {
-                // The lookup runs only while parent is unset, and the result is kept for later
-                // instances.
-                parent = parent ?? GameObject.Find("PoolParent");
+                // The lookup runs only while parent is unset or destroyed, and the result is kept
+                // for later instances.
+                parent = parent ? parent : GameObject.Find("PoolParent");
                 return Instantiate(prefab, parent.transform);
             }
         }
@@ -78,6 +78,9 @@ namespace ETModel.Encore
             if (co != null)
             {
                 StopCoroutine(co);
+                // A count stopped while running never reaches its end, so the next one starts from
+                // what it showed.
+                currentScore = score;
             }
             // Stop any running counter first, so only one coroutine writes the label at a time.
             co = StartCoroutine(ScoreCounter(1));
@@ -107,7 +110,7 @@ namespace ETModel.Encore
             base.OnShowing();
 
             targetScore = Game.GetMgr<PlayerMoneyMgrComp>().moneyDict[Money.EType.Coin].curCount;
-            amountLabel.text = string.Format("{0}", targetScore);
+            amountLabel.text = string.Format("{0}", currentScore);
             if (co != null)
             {
                 StopCoroutine(co);
@@ -143,6 +146,7 @@ namespace ETModel.Encore
             }
             // This becomes the start value of the next count.
             currentScore = score;
+            co = null;
         }
     }
 }
