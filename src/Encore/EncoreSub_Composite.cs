@@ -165,15 +165,16 @@ namespace ETModel.Encore {
 
 			block.onComposited?.Invoke();
 
+			// Taken while the collider is enabled: a disabled one has empty bounds at the origin.
+			// Moves the block 0.3 of the way from its nearest point to the ball's centre. Larger
+			// levels move it less, e.g. with expansion 3 the offset is dir times 0.15.
+			Vector3 dir = rb.position - block.col.ClosestPointOnBounds(rb.position);
+
 			blockRb.isKinematic = true;
 			blockCol.enabled = false;
 
 			block.gameObject.layer = PlayerEncoreLayer;
 			block.gameObject.tag = "结束仍掉";
-
-			// Pushes the block away from the ball. Larger levels push less, e.g. with expansion 3
-			// the offset is dir times 0.15.
-			Vector3 dir = rb.position - block.col.ClosestPointOnBounds(rb.position);
 
 			// 推开
 			block.transform.position +=

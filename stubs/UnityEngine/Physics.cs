@@ -105,7 +105,9 @@ namespace UnityEngine
                 return null;
             }
         }
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        // As in Unity, a disabled collider, or one on an inactive object, has empty bounds at the origin.
+        public Bounds bounds => enabled && gameObject.activeInHierarchy ? shape : default;
+        protected virtual Bounds shape => new Bounds(transform.position, Vector3.zero);
         public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
         public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
     }
@@ -114,7 +116,7 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        public override Bounds bounds
+        protected override Bounds shape
         {
             get
             {
@@ -130,7 +132,7 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        public override Bounds bounds
+        protected override Bounds shape
         {
             get
             {

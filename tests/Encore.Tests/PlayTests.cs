@@ -153,6 +153,8 @@ namespace Encore.Tests
             var eaten = Ball.compGroup.GetComponentsInChildren<BlockMain>(true);
             Assert.Equal(level.exp, eaten.Length);
             Assert.All(eaten, b => Assert.True(b.isComposited && b.CompareTag("结束仍掉") && !blocks.currentAllActiveBlocks.Contains(b)));
+            // Each was moved toward the ball from where it touched it, so all sit on the ball.
+            Assert.All(eaten, b => Assert.True((b.transform.position - Pos).magnitude < 2, b.transform.position + " " + Pos));
             // Blocks ahead were let in, and those left far behind were removed.
             Assert.True(frags.currentblockLinkList.Count < waiting);
             var behind = Vector3.Min(Rig.transform.position, Pos).x + cfg.blockRemoveDistance - 2f;
