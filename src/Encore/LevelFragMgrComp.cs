@@ -273,6 +273,7 @@ namespace ETModel.Encore
             await UniTask.DelayFrame(1, PlayerLoopTiming.Update);
             
             await GenerateEndFrag(true);
+            await GenerateBaifenbi();
             LevelTwoPos = LastLeftPosPointer;
             SetFarGroundTran();
             AllDelegate.LevelChangeCompTier?.Invoke(new AllDelegate.Level_ChangeCompTier()

@@ -137,12 +137,13 @@ namespace Encore.Tests
             Assert.Contains("Title \"GAME OVER\"", lostAgain);
             Assert.Contains("SlideText \"DRAG TO START\"", lostAgain);
 
-            // The retry rebuilds level 2 from its start, its need 10 lower (40 on the first try).
+            // The retry rebuilds level 2 from its start with its progress markers, its need 10 lower (40 on the first try).
             StartRun();
             Program.Run("frames 60");
             var retry = ScreenNow();
             Assert.Matches(@"ball \([0-9]\.\d\d, [0-9.]+, [0-9.-]+\) state NewGaming level 2 pieces 5 scoreNeed 30", retry);
             Assert.Contains("Target \"TARGET 0/30\"", retry);
+            Assert.Contains("Text Baifenbi(Clone)/Canvas/Percent", retry);
             Assert.DoesNotContain("Exception", output.ToString());
         }
 
