@@ -325,6 +325,10 @@ namespace Encore.Tests
             Assert.Null(hit);
             touch.TryTriggerEvent(box);
             Assert.Same(kid, hit);
+            // Its one firing is used up.
+            hit = null;
+            touch.TryTriggerEvent(box);
+            Assert.Null(hit);
         }
 
         [Fact] public void EmojiSetPlaysTheRatingsEffectBesideTheBall() => Fresh(nameof(EmojiBody));

@@ -80,8 +80,8 @@ namespace ETModel.Encore.Evt
 
         public void TryTriggerEvent(Collider col)
         {
-            // canTriggerCount is only checked as a gate here. A value of zero or below blocks
-            // every call.
+            // Each firing uses up one of canTriggerCount. A value of zero or below blocks every
+            // call.
             if (canTriggerCount <= 0)
             {
                 return;
@@ -107,6 +107,7 @@ namespace ETModel.Encore.Evt
 
             if (condi1)
             {
+                canTriggerCount--;
                 evt?.Invoke(col.gameObject);
             }
         }
@@ -139,6 +140,7 @@ namespace ETModel.Encore.Evt
 
             if (condi1)
             {
+                canTriggerCount--;
                 evt?.Invoke(col.gameObject);
             }
         }
