@@ -318,8 +318,7 @@ namespace ETModel.Encore
                 }
                 else
                 {
-                    // Destroyed blocks are queued too, but the bl check at line 508 skips them, so
-                    // they stay in the list.
+                    // Destroyed blocks are queued too, and leave the list below.
                     removeCache.Enqueue(bl);
                 }
             }
@@ -332,9 +331,9 @@ namespace ETModel.Encore
                 {
                     if (destory)
                         Destroy(bl.gameObject);
-
-                    activeBlocks.Remove(bl);
                 }
+
+                activeBlocks.Remove(bl);
             }
         }
 
@@ -348,9 +347,9 @@ namespace ETModel.Encore
             var cfg = Game.SingletonMgrComp.m_gameCommonConfig;
             foreach (var bl in blockLinkList)
             {
-                // Reads bl.transform before the null check, so a destroyed block in the link list
-                // throws here.
-                if ((bl.transform.position.x - xCoord) < cfg.blockEnableDistance)
+                // A destroyed block is checked first, as its transform cannot be read; it leaves the
+                // link list below.
+                if (!bl || (bl.transform.position.x - xCoord) < cfg.blockEnableDistance)
                 {
                     if (bl)
                     {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Component and Behaviour (engine replaced; see README).
+// Stand-in for UnityEngine's Component, Behaviour and MissingReferenceException (engine replaced; see README).
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +8,8 @@ namespace UnityEngine
     {
         internal GameObject m_GameObject;
         public GameObject gameObject => m_GameObject;
-        public Transform transform => m_GameObject?.m_Transform;
+        // As in Unity, reading the transform of a destroyed component throws.
+        public Transform transform => m_Destroyed ? throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.") : m_GameObject?.m_Transform;
         public override string name { get => m_GameObject?.name; set { if (m_GameObject != null) m_GameObject.name = value; } }
         public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
         public bool CompareTag(string t) => m_GameObject.CompareTag(t);
@@ -29,6 +30,8 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
         public Component GetComponentInParent(Type type) => m_GameObject.GetComponentInParent(type);
     }
+
+    public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
 
     public class Behaviour : Component
     {

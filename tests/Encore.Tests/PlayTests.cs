@@ -128,6 +128,9 @@ namespace Encore.Tests
             Assert.All(frags.currentblockLinkList, b => Assert.False(b.gameObject.activeSelf));
             Assert.All(frags.currentblockLinkList, b => Assert.True(b.transform.position.x >= cfg.blockEnableDistance));
             Assert.All(blocks.currentAllActiveBlocks, b => Assert.True(b.transform.position.x < cfg.blockEnableDistance));
+            // A waiting block destroyed elsewhere leaves the link list when the ball moves.
+            var gone = frags.currentblockLinkList.Last();
+            UnityEngine.Object.Destroy(gone.gameObject);
             var waiting = frags.currentblockLinkList.Count;
 
             Go();
@@ -157,6 +160,7 @@ namespace Encore.Tests
             Assert.All(eaten, b => Assert.True((b.transform.position - Pos).magnitude < 2, b.transform.position + " " + Pos));
             // Blocks ahead were let in, and those left far behind were removed.
             Assert.True(frags.currentblockLinkList.Count < waiting);
+            Assert.DoesNotContain(gone, frags.currentblockLinkList);
             var behind = Vector3.Min(Rig.transform.position, Pos).x + cfg.blockRemoveDistance - 2f;
             Assert.All(blocks.currentAllActiveBlocks, b => Assert.True(b.transform.position.x > behind));
         }
