@@ -102,7 +102,7 @@ namespace ETModel.Encore
             {
                 // Unity's == null is true once this object is destroyed, which ends the spawn
                 // loop.
-                if (this.gameObject == null)
+                if (this == null)
                     return;
                 var bl = Instantiate(prefab, this.transform.parent).GetComponent<BlockMain>();
                 if (!blockMain.isFevered)

@@ -528,6 +528,7 @@ namespace ETModel.Encore
             base.OnDestroy();
             AllDelegate.TryColorChange -= TryColorChange;
             AllDelegate.Update -= GameTime;
+            RemoteSettings.Updated -= OnRemoteSettings;
         }
 
         /// <summary>

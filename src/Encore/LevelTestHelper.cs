@@ -49,7 +49,9 @@ namespace ETModel.Encore
         private void OnValidate()
         {
             // Writes each frag field into the first config of the asset as a one-element array on
-            // every inspector edit. This needs cfg set and configs to have at least one entry.
+            // every inspector edit, once cfg is set and has at least one entry.
+            if (cfg == null || cfg.configs.Count == 0)
+                return;
             var item = cfg.configs[0];
             item.fragment_1 = new string[]{frag_1};
             item.fragment_2 = new string[]{frag_2};
