@@ -134,13 +134,8 @@ namespace ETModel
             tweenDict = new Dictionary<string, Tween>();
             foreach (var mat in hueMat)
             {
-                // Only materials with a non-zero _Hue value are cached, keyed by that value, and
-                // SetHueCore uses it as a shader property id.
-                int hue = mat.GetInt("_Hue");
-                if (hue != 0)
-                {
-                    idMatHueDict.Add(mat, hue);
-                }
+                // Every material is cached with the _Hue property id, which SetHueCore writes to.
+                idMatHueDict.Add(mat, Shader.PropertyToID("_Hue"));
             }
         }
         void Start()
@@ -148,8 +143,12 @@ namespace ETModel
             instance = this;
             Game.delegateMgr.Sub<AllDelegate.GameStartNew>(this, OnGameStart);
             Game.delegateMgr.Sub<AllDelegate.GameEntry>(this, OnGameEntry);
+        }
+
+        void OnEnable()
+        {
             // The static shake event is unsubscribed in OnDisable, so a disabled ColorSet stops
-            // reacting to shakes.
+            // reacting to shakes until it is enabled again.
             AllDelegate.OnShakePhone += ChangeCore;
         }
 
@@ -221,10 +220,10 @@ namespace ETModel
                 // The upper bound is exclusive, so the last palette is never picked at random and
                 // is only reached through Change(true).
                 index = Random.Range(0, this.objectColors.Count - 1);
-                if (index == objectColorIndex)
+                if (index == objectColorIndex && this.objectColors.Count > 2)
                 {
                     // Recursion rerolls until the index differs from the current one; with two or
-                    // fewer palettes it can never differ and never ends.
+                    // fewer palettes there is no other to pick, so the current one stays.
                     GetRndIndex();
                     return;
                 }
