@@ -136,7 +136,8 @@ namespace ETModel
 			if (eveDict.TryGetValue((extraKey, targerId), out Dictionary<IDelegate, Delegate> tempD)) {
 				// Synchronous handlers run right away in dictionary order; async ones are started
 				// and collected, so the returned task finishes when all of them have finished.
-				foreach (var item in tempD.Values) {
+				// A copy is walked, so a handler may subscribe or unsubscribe while it runs.
+				foreach (var item in new List<Delegate>(tempD.Values)) {
 					if (item is Action<T> action) {
 						action?.Invoke(obj);
 					} else if (item is Func<T, UniTask> func) {
@@ -159,7 +160,7 @@ namespace ETModel
 			extraKey = string.IsNullOrEmpty(extraKey) ? typeof(T).Name : typeof(T).Name + "_" + extraKey;
 		
 			if (eveDict.TryGetValue((extraKey, targerId), out Dictionary<IDelegate, Delegate> tempD)) {
-				foreach (var item in tempD.Values) {
+				foreach (var item in new List<Delegate>(tempD.Values)) {
 					if (item is Action<T> action) {
 						action?.Invoke(obj);
 					} else if (item is Func<T, UniTask> func) {
@@ -223,7 +224,7 @@ namespace ETModel
             }
             targerId = targerId ?? Game.Instance;
 			if (eveDict2.TryGetValue((key, targerId), out Dictionary<IDelegate, Action> tempD)) {
-				foreach (var item in tempD.Values) {
+				foreach (var item in new List<Action>(tempD.Values)) {
                     item?.Invoke();
 				}
 			}
