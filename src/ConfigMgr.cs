@@ -52,14 +52,13 @@ namespace ETModel {
             return (T)tmp;
         }
         /// <summary>
-        /// Returns true whenever the table exists, even if the id is missing; in that case c holds
-        /// whatever TryGetById wrote out.
+        /// Returns true only when the table exists and holds the id.
         /// </summary>
         public bool TryGet<T>(int id, out T c) where T : IConfig {
             if (allConfig.TryGetValue(typeof(T).Name,out ConfigSO configSO)) {
-				configSO.TryGetById(id, out IConfig mm);
+				bool has = configSO.TryGetById(id, out IConfig mm);
                 c = (T)mm;
-				return true;
+				return has;
             }
             c= default(T);
             return false;
