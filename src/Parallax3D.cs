@@ -60,8 +60,8 @@ namespace ETModel
             count = Mathf.Clamp(count, 0, int.MaxValue);
             for (int i = 0; i < count; i++)
             {
-                // Each clone is spaced (lenth + offset.x) times (i + 1) along x. For example,
-                // lenth 10 and offset.x 2 give x = 12, 24, and so on.
+                // Each clone is spaced (lenth + offset.x) times (i + 1) along x from the layer, at
+                // the layer's y and z plus offset. For example, lenth 10 and offset.x 2 give x = 12, 24.
                 var comp = Instantiate(this);
                 var go = comp.gameObject;
                 temp.Add(go);
@@ -69,7 +69,7 @@ namespace ETModel
                 // copies itself again.
                 DestroyImmediate(comp);
                 //对齐
-                go.transform.position = new Vector3(lenth + offset.x, offset.y, offset.z) * (i + 1);
+                go.transform.position = transform.position + new Vector3((lenth + offset.x) * (i + 1), offset.y, offset.z);
             }
 
             for (var i = 0; i < temp.Count; i++)
