@@ -137,7 +137,7 @@ namespace ETModel
         /// </summary>
         void Update()
         {
-            if (!Game.SingletonMgrComp.IsInGaming)
+            if (Game.SingletonMgrComp == null || !Game.SingletonMgrComp.IsInGaming)
             {
                 counter += Time.deltaTime;
                 if (counter >= 0.15f)
