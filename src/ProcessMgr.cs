@@ -216,8 +216,8 @@ namespace ETModel
 
                 case EGameState.NewGaming:
 
-                    // lastIsWin comes from isLastWin, which only the loss branches below set,
-                    // always to false.
+                    // lastIsWin comes from isLastWin, which the loss branches below clear and the
+                    // end branch sets from isToWin.
                     var after = new AllDelegate.GameStartNew() { lastIsWin = isLastWin, currentLevel = commonMgr.m_playerDt.currentLevel };
                     delegateMgr.Fire(after);
 
@@ -269,6 +269,7 @@ namespace ETModel
                 // isToWin must be set before GameWin is fired, because the popup reads it here.
                 case EGameState.GameEnd:
                     lastState = EGameState.GameEnd;
+                    isLastWin = isToWin;
 
                     var endPop3 = new AllDelegate.GameEndUIPop()
                     {
