@@ -16,14 +16,16 @@ namespace ETModel
 
 
         /// <summary>
-        /// asDict is created in Start, so destroying the object before Start has run would hit a
-        /// null dictionary here.
+        /// asDict is created in Start, so an object destroyed before Start has run has no sources
+        /// to destroy.
         /// </summary>
         protected override void OnDestroy() {
-            foreach (var item in asDict.Values) {
-                Destroy(item);
+            if (asDict != null) {
+                foreach (var item in asDict.Values) {
+                    Destroy(item);
+                }
+                asDict.Clear();
             }
-            asDict.Clear();
             base.OnDestroy();
         }
         protected override void Awake() {
@@ -55,13 +57,13 @@ namespace ETModel
 
 		public void AddAudio(string key, AudioClip ac, bool loop, float pitch = 1, float volume = 1)
 		{
+			RemoveAudioSource(key);
 			AudioSource newAs = gameObject.AddComponent<AudioSource>();
 			newAs.clip = ac;
 			newAs.pitch = pitch;
 			newAs.volume = volume;
 			newAs.loop = loop;
-			// Assigning by key replaces an earlier source of the same key without destroying it,
-			// and the old component stays on the object.
+			// An earlier source of the same key was destroyed above and is replaced here.
 			asDict[key] = newAs;
 		}
 
@@ -73,9 +75,9 @@ namespace ETModel
         {
             if (asDict.TryGetValue(key, out AudioSource tempAs))
             {
-                // The component is destroyed but its key stays in asDict, so later lookups still
-                // find the destroyed source.
+                // The component is destroyed and its key removed, so later lookups find nothing.
                 Destroy(tempAs);
+                asDict.Remove(key);
             }
         }
         /// <summary>
@@ -112,11 +114,12 @@ namespace ETModel
             {
                 tempAudio.pitch = pitch;
                 tempAudio.volume = volume;
-                // Stop before Play restarts the clip from the beginning; without it, Play on a
-                // source that is already playing also restarts it.
+                // Stop before Play restarts the clip from the beginning; without it, a source that
+                // is already playing goes on playing.
                 if (restart)
                     tempAudio.Stop();
-                tempAudio.Play();
+                if (!tempAudio.isPlaying)
+                    tempAudio.Play();
                 return true;
             }
 
