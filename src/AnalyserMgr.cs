@@ -12,9 +12,17 @@ namespace ETModel
 	/// </summary>
 	public class AnalyserMgr : NeeManager {
 		/// <summary>
-		/// 用于进行自动化上报 启用时需额外设置
+		/// 用于进行自动化上报 启用时需额外设置; setting it to true raises onInit.
 		/// </summary>
-		public bool isInited;
+		public bool isInited {
+			get { return _isInited; }
+			set {
+				bool raise = value && !_isInited;
+				_isInited = value;
+				if (raise) onInit?.Invoke();
+			}
+		}
+		private bool _isInited;
 
 
 		/// <summary>
@@ -29,11 +37,9 @@ namespace ETModel
 		private StringBuilder builder;
 
 		/// <summary>
-		/// onInit is raised inside the constructor, so only handlers attached before construction
-		/// could run, and none can be attached before the object exists.
+		/// onInit is raised when isInited is set to true, so handlers attached after construction run.
 		/// </summary>
 		public AnalyserMgr() {
-			onInit?.Invoke();
 		}
 		/// <summary>
 		/// Parameters arrive as (name, value) pairs; a repeated name makes Dictionary.Add throw, so
