@@ -73,7 +73,8 @@ namespace ETModel
 			return defaultV;
 		}
 		private async void UpdateCounter() {
-			while (true) {
+			// Sampling ends once this manager is destroyed.
+			while (this) {
 				var fromSecond = UnityEngine.Time.frameCount;
 				var startTime = Time.realtimeSinceStartup;
 				// The delay ignores time scale, so sampling goes on while the game is paused.

@@ -84,9 +84,9 @@ namespace ETModel
 
         public static void DestroyGameobject(Component component)
         {
-            // Needs LoaderMgr registered. Objects the loader reports it did not create are
-            // destroyed directly.
-            if (!Game.GetMgr<LoaderMgr>().ReleaseInstance(component.gameObject))
+            // Objects the loader reports it did not create, or any object when no loader is
+            // registered, are destroyed directly.
+            if (!(Game.GetMgr<LoaderMgr>()?.ReleaseInstance(component.gameObject) ?? false))
             {
                 //资源管理器不托管的资源销毁
                 Destroy(component.gameObject);
