@@ -120,6 +120,23 @@ namespace Encore.Tests
         }
 
         [Fact]
+        public void AHandlerMayHandItsSlotToAnotherWhileTheEventIsFired()
+        {
+            var got = new List<string>();
+            mgr.Sub<int>(subX, v =>
+            {
+                got.Add("x " + v);
+                mgr.UnSub<int>(subX, null, "hp", a);
+                mgr.Sub<int>(subY, w => got.Add("y " + w), "hp", a);
+            }, "hp", a);
+            mgr.Sub<int>(b, v => got.Add("b " + v), "hp", a);
+            mgr.Fire(1, "hp", a);
+            mgr.Fire(2, "hp", a);
+            Assert.Equal(new[] { "x 1", "b 1" }, got.Take(2));
+            Assert.Equal(new[] { "b 2", "y 2" }, got.Skip(2).OrderBy(s => s));
+        }
+
+        [Fact]
         public void EventsBeforeGameIsInitedAreDropped()
         {
             int calls = 0;
@@ -263,6 +280,8 @@ namespace Encore.Tests
             int missing = strings.Max(r => (int)r["id"]) + 1;
             Assert.Null(config.Get<StringLocalizationConfig>(missing));
             Assert.False(config.TryGet(typeof(StringLocalizationConfig), missing, out _));
+            Assert.False(config.TryGet<StringLocalizationConfig>(missing, out var none));
+            Assert.Null(none);
 
             Assert.ThrowsAny<Exception>(() => config.GetOne<NoTableConfig>());
             Assert.ThrowsAny<Exception>(() => config.GetAll<NoTableConfig>());
@@ -303,6 +322,42 @@ namespace Encore.Tests
             first.currentLevel = 42;
             Assert.Equal(1, config.GetOne<PlayerData>().currentLevel);
             Assert.Equal(1, saver.LoadData<PlayerData>(key).currentLevel);
+        }
+    }
+
+    [Collection("Game")]
+    public class OlderManagersTests
+    {
+        [Fact]
+        public void AnalyserRaisesOnInitAndReportsOnceSwitchedOn()
+        {
+            var ana = Game.AddMgr<AnalyserMgr>();
+            var got = new List<string>();
+            ana.onInit += () => got.Add("init");
+            ana.onLogAppEvent += (e, v, p) => got.Add(e);
+            ana.LogAppEvent("before");
+            ana.isInited = true;
+            ana.LogAppEvent(AnalyserMgr.Event.LevelStart);
+            Assert.Equal(new[] { "init", AnalyserMgr.Event.LevelStart }, got);
+        }
+
+        [Fact] public void ProcessMgrTellsTheNextGameThatTheLastWasWon() => FreshWorld.Run(typeof(OlderManagersTests), nameof(WinBody));
+        static void WinBody()
+        {
+            Console.SetOut(new StringWriter());
+            Game.AddMgr<CommonMgr>().m_playerDt = new PlayerData();
+            var p = Game.AddMgr<ProcessMgr>();
+            var wins = new List<bool>();
+            Game.delegateMgr.Sub<AllDelegate.GameStartNew>(new Target(), e => wins.Add(e.lastIsWin));
+            TestEnv.Run(async () =>
+            {
+                await p.TryFire(ProcessMgr.Trigger.MainMenu);
+                await p.TryFire(ProcessMgr.Trigger.GameStart);
+                p.isToWin = true;
+                await p.TryFire(ProcessMgr.Trigger.GameWin);
+                await p.TryFire(ProcessMgr.Trigger.GameStart);
+            });
+            Assert.Equal(new[] { false, true }, wins);
         }
     }
 }

@@ -154,6 +154,20 @@ namespace Encore.Tests
             Assert.Equal(Pick(level), cs.objectColorIndex);
         }
 
+        [Fact] public void HueReachesEveryHueMaterialAndNoUiModeKeepsTheOnlyLevelPalette() => Fresh(nameof(HueBody));
+        static void HueBody()
+        {
+            Play("frames 300");
+            var cs = ColorSet.instance;
+            cs.SetHue(120);
+            Assert.All(cs.hueMat, m => Assert.Equal(120f, m.GetFloat("_Hue")));
+            // One level palette and the fever one: a shake in no-UI mode keeps the level palette.
+            cs.objectColors.RemoveAt(1);
+            LevelTestHelper.instance.isNoUIMode = true;
+            AllDelegate.OnShakePhone();
+            Assert.Equal(0, cs.objectColorIndex);
+        }
+
         [Fact] public void ChangeColorFlipsABlockAroundTheBallsTier() => Fresh(nameof(FlipBody));
         static void FlipBody()
         {
@@ -209,6 +223,46 @@ namespace Encore.Tests
             Program.Run("click UI/Dynamic/UI_Process/SlideImg");
             Frames(30);
             Assert.True(volume.activeSelf);
+        }
+
+        [Fact] public void ParallaxCopiesLineUpBesideALayerAwayFromTheOrigin() => Fresh(nameof(ParallaxBody));
+        static void ParallaxBody()
+        {
+            Quiet();
+            var layer = new GameObject("Layer");
+            layer.transform.position = new Vector3(10, 5, 30);
+            new GameObject("Tile").AddComponent<BoxCollider>().transform.SetParent(layer.transform, false);
+            var p = layer.AddComponent<Parallax3D>();
+            p.count = 2; p.offset = new Vector3(1, 2, 0);
+            EngineLoop.Frame();
+            Near(new Vector3(2, 2, 0), layer.transform.GetChild(1).localPosition);
+            Near(new Vector3(4, 2, 0), layer.transform.GetChild(2).localPosition);
+        }
+
+        [Fact] public void CameraRigFiresItsEventWithoutTheSingletonManager() => Fresh(nameof(RigBody));
+        static void RigBody()
+        {
+            Quiet();
+            int fired = 0;
+            _ = Game.Instance;
+            Game.delegateMgr.Sub<FollowMove>(new Target(), f => fired++);
+            new GameObject("Rig").AddComponent<FollowMove>().encoreMove = new GameObject("Ball").AddComponent<EncoreSub_Move>();
+            EngineLoop.Frame();
+            // A scene without the game's singleton manager.
+            Game.SingletonMgrComp = null;
+            int before = fired;
+            EngineLoop.Frames(30);
+            Assert.True(fired > before);
+        }
+
+        [Fact] public void ARemovedSoundIsNoLongerFound() => Fresh(nameof(SoundBody));
+        static void SoundBody()
+        {
+            Play("frames 300");
+            var audio = Game.GetMgr<EncoreAudioMgrComp>();
+            audio.RemoveAudioSource("fx_win");
+            Frames(1);
+            Assert.False(audio.TryGetAudioSource("fx_win", out _) || audio.TryPlay("fx_win"));
         }
 
         [Fact] public void FollowersCopyTheirTargetDestorySelfWaitsItsDelayAndTheSliderBlends() => Fresh(nameof(FollowBody));
