@@ -201,10 +201,10 @@ namespace ETModel.Encore {
 
 
 
-		private void Reward_Show(Action item2) {
+		private void Reward_Show(Action reward) {
 			// The callback is stored before the readiness check, so a later load keeps the newest
 			// reward action.
-			this.rewards = item2;
+			this.rewards = reward;
 			if(this.rewardedAd.isReady) {
 
 				this.rewardedAd.Show();
@@ -212,16 +212,16 @@ namespace ETModel.Encore {
 				return;
 			}
 			Log.Debug("unity-script: Reward_Show isReady false");
-			Rewared_Load(false, item2);
+			Rewared_Load(false, reward);
 		}
-		private void Rewared_Load(bool item2, Action item3) {
+		private void Rewared_Load(bool autoShow, Action reward) {
 			// Calls inside 5 seconds of the last attempt are ignored, including the store of the
 			// callback below.
 			if(this.shortCD[2] < 5) {
 				return;
 			}
 			this.shortCD[2] = 0;
-			this.rewards = item3;
+			this.rewards = reward;
 			if(this.rewardedAd.isReady) {
 				Log.Debug("unity-script: Rewared_Load isReady true");
 				return;
