@@ -96,11 +96,11 @@ namespace ETModel.Encore {
 		/// The answer arrives as a string code: "0" never, "1" later, "2" rated. Any other value is
 		/// logged but changes nothing.
 		/// </summary>
-		private async void AppRated(string obj) {
+		private async void AppRated(string answer) {
 			if(ETModel.Game.GetMgr(out SDK_FaceBookComponent sdk)) {
-				sdk.LogAppEvent("fb_mobile_click_rat_my_app", null, ("fb_rate_my_app_type", obj));
+				sdk.LogAppEvent("fb_mobile_click_rat_my_app", null, ("fb_rate_my_app_type", answer));
 			}
-			switch(obj) {
+			switch(answer) {
 				case "0":
 					dt.rated = 0;
 					break;
