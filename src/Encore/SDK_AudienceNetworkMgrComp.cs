@@ -444,8 +444,7 @@ namespace ETModel.Encore
 
                 if (Game.GetMgr<LocalizeMgr>(out var loc))
                 {
-                    var text=loc.GetByKey(26);
-                    NativeToolkit.ShowAlert("Oy!", text, null, "Ok");
+                    NativeToolkit.ShowAlert("Oy!", loc.GetByKey(26), null, "Ok");
                 }    
             }
         }
