@@ -21,7 +21,7 @@ namespace ETModel
         
         public abstract IConfig[] GetAll();
 
-        public abstract IConfig TryGet(int type);
+        public abstract IConfig TryGet(int id);
     }
 
     public abstract class ACategory<T> : ACategory where T : IConfig
@@ -33,10 +33,10 @@ namespace ETModel
 
         public override Type ConfigType => typeof (T);
 
-        public override IConfig TryGet(int type)
+        public override IConfig TryGet(int id)
         {
             // A missing key returns null instead of throwing.
-            if (!dict.TryGetValue(type, out IConfig iConfig))
+            if (!dict.TryGetValue(id, out IConfig iConfig))
             {
                 return null;
             }

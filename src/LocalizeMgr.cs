@@ -93,8 +93,8 @@ namespace ETModel
             // A missing id returns the literal "Not found" rather than null.
             return "Not found";
 		}
-		public string GetByKey(string GetByKeyString) {
-			if (keyIdPairs.TryGetValue(GetByKeyString, out uint keyId) &&
+		public string GetByKey(string key) {
+			if (keyIdPairs.TryGetValue(key, out uint keyId) &&
 				locals[(int)currentLang].TryGetValue(keyId, out string value)) {
 				return value;
 			}

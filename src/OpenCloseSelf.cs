@@ -26,21 +26,21 @@ namespace ETModel
         private void OnOpenClose(FollowMove obj)
         {
             // Both are x distances from this object to the tracked max and min points.
-            float maxdField = transform.position.x - obj.maxTran.x;
-            float maxminField = transform.position.x - obj.minTran.x;
+            float disToMax = transform.position.x - obj.maxTran.x;
+            float disToMin = transform.position.x - obj.minTran.x;
 
             // A distance of zero or less falls back to the shared config value.
             var disCompare = distance > 0 ? distance : Game.SingletonMgrComp.m_gameCommonConfig.uiEnableDistance;
 
             // Hiding when too far ahead is checked first, then removal when too far behind.
             // Anything in between is shown again.
-            if (maxdField > disCompare)
+            if (disToMax > disCompare)
             {
                 gameObject.SetActive(false);
                 return;
             }
 
-            if (maxminField < Game.SingletonMgrComp.m_gameCommonConfig.uiRemoveDistance)//动画节点
+            if (disToMin < Game.SingletonMgrComp.m_gameCommonConfig.uiRemoveDistance)//动画节点
             {
                 if (isRemove)
                     Destroy(gameObject);

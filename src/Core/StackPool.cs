@@ -25,11 +25,11 @@ namespace ETModel.Core
                 // An empty pool grows by one, so New never returns null.
                 if (free.Count == 0) free.Push(new Stack<T>());
 
-                var queue = free.Pop();
+                var stack = free.Pop();
 
-                busys.Add(queue);
+                busys.Add(stack);
 
-                return queue;
+                return stack;
             }
         }
 
@@ -53,12 +53,12 @@ namespace ETModel.Core
     {
         public static Stack<T> ToStackPooled<T>(this IEnumerable<T> source)
         {
-            var queue = StackPool<T>.New();
+            var stack = StackPool<T>.New();
 
             // Pushing reverses the order. A source of 1, 2, 3 pops as 3, 2, 1.
-            foreach (var item in source) queue.Push(item);
+            foreach (var item in source) stack.Push(item);
 
-            return queue;
+            return stack;
         }
 
         public static void Free<T>(this Stack<T> stack) => StackPool<T>.Free(stack);
