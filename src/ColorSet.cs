@@ -193,9 +193,9 @@ namespace ETModel
                 SetEnvColor();
             }
         }
-        public void Change(bool bo, float duratin)
+        public void Change(bool useLastPalette, float duration)
         {
-            if (bo)
+            if (useLastPalette)
             {
                 // Stores the current palette so Change(false) can restore it; the last palette in
                 // the list is used as the override.
@@ -209,7 +209,7 @@ namespace ETModel
             }
 
             SetHueCore();
-            SetObjectColor(duratin);
+            SetObjectColor(duration);
             SetEnvColor();
         }
         private void GetRndIndex()

@@ -56,8 +56,8 @@ namespace ETModel {
         /// </summary>
         public bool TryGet<T>(int id, out T c) where T : IConfig {
             if (allConfig.TryGetValue(typeof(T).Name,out ConfigSO configSO)) {
-				bool has = configSO.TryGetById(id, out IConfig mm);
-                c = (T)mm;
+				bool has = configSO.TryGetById(id, out IConfig config);
+                c = (T)config;
 				return has;
             }
             c= default(T);

@@ -83,9 +83,9 @@ namespace ETModel
 
         private void OnMainMenu(AllDelegate.GameMainMenu obj)
         {
-            if (Game.GetMgr(out LevelFragMgrComp a))
+            if (Game.GetMgr(out LevelFragMgrComp levelFragMgr))
             {
-                Vector3 p = a.LevelOnePosPlus + new Vector3(-4, 0, 0);
+                Vector3 p = levelFragMgr.LevelOnePosPlus + new Vector3(-4, 0, 0);
                 this.transform.position = p;
             }
         }
@@ -104,7 +104,7 @@ namespace ETModel
         {
             if (!obj.lastIsWin)
             {
-                Game.GetMgr(out LevelFragMgrComp a);
+                Game.GetMgr(out LevelFragMgrComp levelFragMgr);
             }
             // Starting the counter at 0.9 fires the camera event on the next Update.
             counter = 0.9f;
@@ -118,15 +118,15 @@ namespace ETModel
         private async void OnGameStartLose(AllDelegate.BeforeGameStart obj)
         {
             await UniTask.DelayFrame(0);
-            if (!obj.lastIsWin && Game.GetMgr(out LevelFragMgrComp a))
+            if (!obj.lastIsWin && Game.GetMgr(out LevelFragMgrComp levelFragMgr))
             {
 
                 this.counter = 0.9f;
                 // Jumps straight to the level start, then puts x 4 units behind the body, with no
                 // tween.
-                transform.position = a.LevelOnePosPlus;
-                var t = encoreMain.rb.transform.position.x - 4;
-                transform.position = new Vector3(t, transform.position.y, transform.position.z);
+                transform.position = levelFragMgr.LevelOnePosPlus;
+                var targetX = encoreMain.rb.transform.position.x - 4;
+                transform.position = new Vector3(targetX, transform.position.y, transform.position.z);
             }
         }
 
@@ -162,13 +162,13 @@ namespace ETModel
             // game manager.
             if (Game.SingletonMgrComp == null || Game.SingletonMgrComp.IsInGaming)
             {
-                var av = this.transform.position;
+                var position = this.transform.position;
                 // Forward motion comes from a fixed speed, not from following the body, so the gap
                 // on x can grow or shrink.
-                av.x += j镜头速度 * Time.fixedDeltaTime;
-                av.y = encoreMain.rb.position.y;
-                av.z = encoreMain.rb.position.z;
-                this.transform.position = av;
+                position.x += j镜头速度 * Time.fixedDeltaTime;
+                position.y = encoreMain.rb.position.y;
+                position.z = encoreMain.rb.position.z;
+                this.transform.position = position;
             }
         }
     }

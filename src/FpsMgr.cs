@@ -75,13 +75,13 @@ namespace ETModel
 		private async void UpdateCounter() {
 			// Sampling ends once this manager is destroyed.
 			while (this) {
-				var fromSecond = UnityEngine.Time.frameCount;
+				var startFrame = UnityEngine.Time.frameCount;
 				var startTime = Time.realtimeSinceStartup;
 				// The delay ignores time scale, so sampling goes on while the game is paused.
 				await UniTask.Delay(1000, true);
 
 				timeDelta = Time.realtimeSinceStartup - startTime;
-				frameDelta = UnityEngine.Time.frameCount - fromSecond;
+				frameDelta = UnityEngine.Time.frameCount - startFrame;
 				// For example, 58 frames over 1.02 s floors to 56.
 				fps = Mathf.FloorToInt(frameDelta / timeDelta);
 				// The list is capped at 601 entries by dropping the oldest sample.
@@ -92,13 +92,13 @@ namespace ETModel
 				// Fires on every sixth sample, because the counter must exceed 5 before it resets.
 				if (setFPsCounter > 5) {
 					setFPsCounter = 0;
-					int f = lastFps(5,-1);
-					if (f > 0) {
+					int recentFps = lastFps(5,-1);
+					if (recentFps > 0) {
 						var del = Game.GetMgr<DelegateMgr>();
 						if (del!= null) {
 							// Broadcasts a (FpsMgr, int) tuple, so subscribers must use that exact
 							// tuple type.
-							_ = del.FireAsync((this, f));
+							_ = del.FireAsync((this, recentFps));
 						}
 					}
 				}

@@ -26,12 +26,12 @@ namespace ETModel
 
         public int groupYOffset = 600;
 
-        private List<GameObject> temp;
+        private List<GameObject> copies;
 
         // Start is called before the first frame update
         public void Start()
         {
-            temp = new List<GameObject>();
+            copies = new List<GameObject>();
 
             for (int i = 0; i < groupCount; i++)
             {
@@ -64,7 +64,7 @@ namespace ETModel
                 // the layer's y and z plus offset. For example, lenth 10 and offset.x 2 give x = 12, 24.
                 var comp = Instantiate(this);
                 var go = comp.gameObject;
-                temp.Add(go);
+                copies.Add(go);
                 // The script is stripped from the clone so that the clone never runs Start and
                 // copies itself again.
                 DestroyImmediate(comp);
@@ -72,15 +72,15 @@ namespace ETModel
                 go.transform.position = transform.position + new Vector3((lenth + offset.x) * (i + 1), offset.y, offset.z);
             }
 
-            for (var i = 0; i < temp.Count; i++)
+            for (var i = 0; i < copies.Count; i++)
             {
                 // Parenting happens after positioning, and SetParent keeps the world position by
                 // default.
-                temp[i].transform.SetParent(transform);
+                copies[i].transform.SetParent(transform);
             }
 
-            temp.Clear();
-            temp = null;
+            copies.Clear();
+            copies = null;
         }
 
         // Update is called once per frame

@@ -48,7 +48,7 @@ namespace ETModel
         DelegateMgr delegateMgr;
         CommonMgr commonMgr;
         AnalyserMgr analyserMgr;
-        EncoreAudioMgrComp au;
+        EncoreAudioMgrComp audioMgr;
 
         [ShowInInspector]
         public EGameState fsmState
@@ -133,7 +133,7 @@ namespace ETModel
             delegateMgr = Game.GetMgr<DelegateMgr>();
             commonMgr = Game.GetMgr<CommonMgr>();
             analyserMgr = Game.GetMgr<AnalyserMgr>();
-            au = Game.GetMgr<EncoreAudioMgrComp>();
+            audioMgr = Game.GetMgr<EncoreAudioMgrComp>();
         }
 
         void OnApplicationPause(bool pause)
@@ -230,7 +230,7 @@ namespace ETModel
 
                 case EGameState.GameLose_1:
 
-                    au.TryPlay("fx_lose_1");
+                    audioMgr.TryPlay("fx_lose_1");
                     // The vibration can still be skipped by Sdk_VibrationMgr's own frame-rate,
                     // setting and cooldown checks.
                     Game.GetMgr<Sdk_VibrationMgr>()
@@ -249,7 +249,7 @@ namespace ETModel
                     break;
                 case EGameState.GameLose_2:
 
-                    au.TryPlay("fx_lose_1");
+                    audioMgr.TryPlay("fx_lose_1");
                     Game.GetMgr<Sdk_VibrationMgr>()
                         .Shake(Sdk_VibrationMgr.EHapticTypes.Failure);
 

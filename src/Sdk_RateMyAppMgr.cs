@@ -99,9 +99,9 @@ namespace ETModel
 
         async void AppRated(string obj)
         {
-            if (Game.GetMgr<AnalyserMgr>(out var ana))
+            if (Game.GetMgr<AnalyserMgr>(out var analyser))
             {
-                ana.LogAppEvent("fb_mobile_click_rat_my_app", null, ("fb_rate_my_app_type", obj));
+                analyser.LogAppEvent("fb_mobile_click_rat_my_app", null, ("fb_rate_my_app_type", obj));
             }
 
             switch (obj)
