@@ -200,8 +200,7 @@ namespace ETModel
                 // Stores the current palette so Change(false) can restore it; the last palette in
                 // the list is used as the override.
                 pre = objectColorIndex;
-                int index = objectColors.Count - 1;
-                objectColorIndex = index;
+                objectColorIndex = objectColors.Count - 1;
             }
             else
             {

@@ -42,14 +42,10 @@ namespace ETModel {
         }
 
 		public T GetOne<T>() where T : IConfig {
-            Type type = typeof(T);
-            var tmp = GetOne(type);
-            return (T)tmp;
+            return (T)GetOne(typeof(T));
         }
 		public T Get<T>(int id) where T : IConfig {
-            Type type = typeof(T);
-            var tmp = Get(type, id);
-            return (T)tmp;
+            return (T)Get(typeof(T), id);
         }
         /// <summary>
         /// Returns true only when the table exists and holds the id.
@@ -64,8 +60,7 @@ namespace ETModel {
             return false;
         }
         public IEnumerable<T> GetAll<T>() where T : IConfig {
-            Type type = typeof(T);
-            return GetAll(type).Cast<T>();
+            return GetAll(typeof(T)).Cast<T>();
         }
 
         public IConfig GetOne(Type type) {

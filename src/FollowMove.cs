@@ -77,16 +77,14 @@ namespace ETModel
         {
             // y and z are set to zero here, and FixedUpdate replaces them with the body's values
             // while play runs.
-            Vector3 p = new Vector3(obj.positon.x, 0, 0);
-            this.transform.position = p;
+            this.transform.position = new Vector3(obj.positon.x, 0, 0);
         }
 
         private void OnMainMenu(AllDelegate.GameMainMenu obj)
         {
             if (Game.GetMgr(out LevelFragMgrComp levelFragMgr))
             {
-                Vector3 p = levelFragMgr.LevelOnePosPlus + new Vector3(-4, 0, 0);
-                this.transform.position = p;
+                this.transform.position = levelFragMgr.LevelOnePosPlus + new Vector3(-4, 0, 0);
             }
         }
 

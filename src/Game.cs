@@ -110,9 +110,7 @@ namespace ETModel
                 return (T)Instance.mgrDict[type.Name];
             }
 
-            var component = Instance.gameObject.AddComponent<T>();
-
-            return component;
+            return Instance.gameObject.AddComponent<T>();
         }
 
         /// <summary>

@@ -41,8 +41,7 @@ namespace ETModel
 		}
         public void SetDefualtLanguage()
         {
-            var currentSystemLanguage = Application.systemLanguage;
-            switch (currentSystemLanguage)
+            switch (Application.systemLanguage)
             {
                 case SystemLanguage.Chinese:
                 case SystemLanguage.ChineseSimplified:

@@ -16,21 +16,18 @@ namespace ETModel
         {
             // A missing key loads null, and Instantiate then throws instead of returning null.
             GameObject loadObj = (GameObject)await Resources.LoadAsync<GameObject>(key);
-            GameObject obj = UnityEngine.Object.Instantiate(loadObj,parent,isWorldPos);
-            return obj;
+            return UnityEngine.Object.Instantiate(loadObj,parent,isWorldPos);
         }
 
         public async UniTask<GameObject> InstantiateAsync(string key, Vector3 position, Quaternion rotation, Transform parent = null, bool trackHandle = true)
         {
             GameObject loadObj = (GameObject)await Resources.LoadAsync<GameObject>(key);
-            GameObject obj = UnityEngine.Object.Instantiate(loadObj, position,rotation, parent);
-            return obj;
+            return UnityEngine.Object.Instantiate(loadObj, position,rotation, parent);
         }
 
         public async UniTask<T> LoadAsync<T>(string key) where T : UnityEngine.Object
         {
-            T asset = (T)(await Resources.LoadAsync<T>(key));
-            return asset;
+            return (T)(await Resources.LoadAsync<T>(key));
         }
     }
 }

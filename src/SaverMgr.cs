@@ -115,13 +115,11 @@ namespace ETModel
             {
                 if (useDecoding)
                 {
-                    var se = EncryptHelper.AESDecrypt(PlayerPrefs.GetString(extraKey));
-                    return _DeSerialize<T>(se);
+                    return _DeSerialize<T>(EncryptHelper.AESDecrypt(PlayerPrefs.GetString(extraKey)));
                 }
                 else
                 {
-                    var se = PlayerPrefs.GetString(extraKey);
-                    return _DeSerialize<T>(se);
+                    return _DeSerialize<T>(PlayerPrefs.GetString(extraKey));
                 }
             }
             else

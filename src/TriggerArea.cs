@@ -52,8 +52,7 @@ namespace ETModel
                 {
                     // Each match raises three events under the same name: the (this object,
                     // contact) tuple, the name string itself, and a no-argument action.
-                    var call = (gameObject, col);
-                    Game.delegateMgr.Fire(call,进入事件);
+                    Game.delegateMgr.Fire((gameObject, col), 进入事件);
 
                     Game.delegateMgr.Fire(进入事件, 进入事件);
                     Game.delegateMgr.FireAction(进入事件);
@@ -71,8 +70,7 @@ namespace ETModel
             {
                 if (item == col.collider.tag)
                 {
-                    var call = (gameObject, col);
-                    Game.delegateMgr.Fire(call, 离开事件);
+                    Game.delegateMgr.Fire((gameObject, col), 离开事件);
                     Game.delegateMgr.Fire(离开事件, 离开事件);
                     Game.delegateMgr.FireAction(离开事件);
                     break;
@@ -94,8 +92,7 @@ namespace ETModel
             {
                 if (item == col.collider.tag)
                 {
-                    var call = (gameObject, col);
-                    Game.delegateMgr.Fire(call, 持续事件);
+                    Game.delegateMgr.Fire((gameObject, col), 持续事件);
                     Game.delegateMgr.Fire(持续事件, 持续事件);
                     Game.delegateMgr.FireAction(持续事件);
                     break;
@@ -112,8 +109,7 @@ namespace ETModel
             {
                 if (item == col.gameObject.tag)
                 {
-                    var call = (gameObject, col);
-                    Game.delegateMgr.Fire(call, 进入事件);
+                    Game.delegateMgr.Fire((gameObject, col), 进入事件);
 
                     Game.delegateMgr.Fire(进入事件, 进入事件);
                     Game.delegateMgr.FireAction(进入事件);
@@ -131,8 +127,7 @@ namespace ETModel
             {
                 if (item == col.gameObject.tag)
                 {
-                    var call = (gameObject, col);
-                    Game.delegateMgr.Fire(call, 离开事件);
+                    Game.delegateMgr.Fire((gameObject, col), 离开事件);
                     Game.delegateMgr.Fire(离开事件, 离开事件);
                     Game.delegateMgr.FireAction(离开事件);
                     break;
@@ -153,8 +148,7 @@ namespace ETModel
             {
                 if (item == col.gameObject.tag)
                 {
-                    var call = (gameObject, col);
-                    Game.delegateMgr.Fire(call, 持续事件);
+                    Game.delegateMgr.Fire((gameObject, col), 持续事件);
                     // In this handler the action fires before the string payload, while the other
                     // five handlers fire the string first.
                     Game.delegateMgr.FireAction(持续事件);                   

@@ -199,8 +199,7 @@ namespace ETModel
 
         public void TryGetSub<T>(out T t) where T : class, IUISub
         {
-            Type _t = typeof(T);
-            if (_compDict.TryGetValue(_t, out var com))
+            if (_compDict.TryGetValue(typeof(T), out var com))
             {
                 t = com as T;
                 return;
@@ -210,10 +209,9 @@ namespace ETModel
 
         public T GetSub<T>() where T : class, IUISub
         {
-            Type _t = typeof(T);
             // Throws KeyNotFoundException if no sub of that type is registered; use TryGetSub when
             // absence is possible.
-            return _compDict[_t] as T;
+            return _compDict[typeof(T)] as T;
         }
 
         #endregion

@@ -167,8 +167,7 @@ namespace ETModel
 
                 // The window is taken out of both collections before Destroy, which Unity defers
                 // to the end of the frame. Get stops returning it at once.
-                UIMain view = uiDict[uiType];
-                uiList.Remove(view);
+                uiList.Remove(ui);
                 uiDict.Remove(uiType);
                 GameObject.Destroy(ui.gameObject);
                 return;
