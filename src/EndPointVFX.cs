@@ -26,11 +26,11 @@ namespace ETModel
         public List<Animator> animList;
         void Start()
         {
-            Game.delegateMgr.Sub<AllDelegate.GameEndUIPop>(this, OnWin);
+            Game.delegateMgr.Sub<AllDelegate.GameEndUIPop>(this, OnGameEndUIPop);
             instance = this;
         }
 
-        private void OnWin(AllDelegate.GameEndUIPop obj)
+        private void OnGameEndUIPop(AllDelegate.GameEndUIPop obj)
         {
             if (obj.isWin)
             {

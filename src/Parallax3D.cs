@@ -37,8 +37,8 @@ namespace ETModel
             {
                 // Each copy of group sits groupYOffset lower per index. With the default 600,
                 // copies land at -600, -1200 and so on.
-                var temptran = Instantiate(group, transform);
-                temptran.transform.position = temptran.transform.position - new Vector3(0, groupYOffset, 0) * (i + 1);
+                var groupCopy = Instantiate(group, transform);
+                groupCopy.transform.position = groupCopy.transform.position - new Vector3(0, groupYOffset, 0) * (i + 1);
             }
            
             startpos = transform.position.x;
