@@ -193,15 +193,14 @@ namespace ETModel
                 SetEnvColor();
             }
         }
-        public void Change(bool bo, float duratin)
+        public void Change(bool useLastPalette, float duration)
         {
-            if (bo)
+            if (useLastPalette)
             {
                 // Stores the current palette so Change(false) can restore it; the last palette in
                 // the list is used as the override.
                 pre = objectColorIndex;
-                int index = objectColors.Count - 1;
-                objectColorIndex = index;
+                objectColorIndex = objectColors.Count - 1;
             }
             else
             {
@@ -209,7 +208,7 @@ namespace ETModel
             }
 
             SetHueCore();
-            SetObjectColor(duratin);
+            SetObjectColor(duration);
             SetEnvColor();
         }
         private void GetRndIndex()

@@ -42,30 +42,25 @@ namespace ETModel {
         }
 
 		public T GetOne<T>() where T : IConfig {
-            Type type = typeof(T);
-            var tmp = GetOne(type);
-            return (T)tmp;
+            return (T)GetOne(typeof(T));
         }
 		public T Get<T>(int id) where T : IConfig {
-            Type type = typeof(T);
-            var tmp = Get(type, id);
-            return (T)tmp;
+            return (T)Get(typeof(T), id);
         }
         /// <summary>
         /// Returns true only when the table exists and holds the id.
         /// </summary>
         public bool TryGet<T>(int id, out T c) where T : IConfig {
             if (allConfig.TryGetValue(typeof(T).Name,out ConfigSO configSO)) {
-				bool has = configSO.TryGetById(id, out IConfig mm);
-                c = (T)mm;
+				bool has = configSO.TryGetById(id, out IConfig config);
+                c = (T)config;
 				return has;
             }
             c= default(T);
             return false;
         }
         public IEnumerable<T> GetAll<T>() where T : IConfig {
-            Type type = typeof(T);
-            return GetAll(type).Cast<T>();
+            return GetAll(typeof(T)).Cast<T>();
         }
 
         public IConfig GetOne(Type type) {
