@@ -308,13 +308,13 @@ namespace ETModel.Encore
             if (thisFramAddedScore != 0)
                 {
                     levelMgr = levelMgr ?? Game.GetMgr<LevelFragMgrComp>();
-                    int todo_scoreNeed = levelMgr.levelCfg.scoreNeed;
+                    int scoreNeed = levelMgr.levelCfg.scoreNeed;
                     scorePanel = scorePanel ?? UISub_InGameScorePanel.instance;
-                    var precent = (float)scoreTotal / (float)todo_scoreNeed;
+                    var precent = (float)scoreTotal / (float)scoreNeed;
                     // Once the need is met, the bar is full and the second value is log base 4 of
                     // the ratio: 2x need gives 0.5, 4x gives 1. thisLevelScoreOk stays true until
                     // OnNew, while isToWin falls back if the score drops.
-                    if (scoreTotal >= todo_scoreNeed)
+                    if (scoreTotal >= scoreNeed)
                     {
                         thisLevelScoreOk = true;
                         Game.GameProcessMgrComp.isToWin = true;
@@ -334,23 +334,23 @@ namespace ETModel.Encore
                 if (thisFramAddedScore != 0)
                 {
                     levelMgr = levelMgr ?? Game.GetMgr<LevelFragMgrComp>();
-                    int todo_scoreNeed = levelMgr.levelCfg.scoreNeed;
+                    int scoreNeed = levelMgr.levelCfg.scoreNeed;
 
                     scorePanel = scorePanel ?? UISub_InGameScorePanel.instance;
                     // difference is how far the score has fallen from its peak after game over.
                     var difference = scoreMax - scoreTotal;
                     // A fall larger than the need empties the bar.
-                    if (difference > todo_scoreNeed)
+                    if (difference > scoreNeed)
                     {
-                        var valueWin = Mathf.Log((float)(scoreTotal + todo_scoreNeed) / (float)todo_scoreNeed, 4);
+                        var valueWin = Mathf.Log((float)(scoreTotal + scoreNeed) / (float)scoreNeed, 4);
                         scorePanel.SetValue(0, valueWin);
                     }
                     else
                     {
                         // With need 100, peak 250 and total 200, difference is 50, so the bar is
                         // 0.5 and the second value is log4(2.5).
-                        var valueWin = Mathf.Log((float)scoreMax / (float)todo_scoreNeed, 4);
-                        var valueLose = (float)difference / (float)todo_scoreNeed;
+                        var valueWin = Mathf.Log((float)scoreMax / (float)scoreNeed, 4);
+                        var valueLose = (float)difference / (float)scoreNeed;
                         scorePanel.SetValue(1 - valueLose, valueWin);
                     }
                 }
@@ -475,7 +475,7 @@ namespace ETModel.Encore
                 preLevelDt = currentLevelDt;
                 #endregion
 
-                hz();
+                SetLanguageAndPreloadNext();
             });
 
 
@@ -499,9 +499,9 @@ namespace ETModel.Encore
                 {
                     // Counts each entry that parses to a non-negative int, so "3,5,x,-1" adds 2.
                     // The count is never reset, so repeated updates accumulate.
-                    if (int.TryParse(v, out int asd))
+                    if (int.TryParse(v, out int ignoredLevel))
                     {
-                        if (asd >= 0)
+                        if (ignoredLevel >= 0)
                         {
                             levelIgonreCount++;
                         }
@@ -535,7 +535,7 @@ namespace ETModel.Encore
         /// Waits one frame. isObs forces English. PreloadNext fires whether or not localization
         /// exists.
         /// </summary>
-        internal async static void hz()
+        internal async static void SetLanguageAndPreloadNext()
         {
             await UniRx.Async.UniTask.Yield();
 
