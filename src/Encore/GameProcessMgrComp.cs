@@ -424,9 +424,9 @@ namespace ETModel.Encore
                     break;
                 case EGameState.GameLose_1:
 
-                    if (Game.GetMgr(out EncoreAudioMgrComp audiox))
+                    if (Game.GetMgr(out EncoreAudioMgrComp audioLose1))
                     {
-                        audiox.TryPlay("fx_lose_1", true, 1f, 1f);
+                        audioLose1.TryPlay("fx_lose_1", true, 1f, 1f);
                     }
                     
                     SDK_VibrationMgrComp.Shake(SDK_VibrationMgrComp.EHapticTypes.Failure);
@@ -444,9 +444,9 @@ namespace ETModel.Encore
                     Game.delegateMgr.Fire(gameLoseUIPop);
                     break;
                 case EGameState.GameLose_2:
-                    if (Game.GetMgr(out EncoreAudioMgrComp audioxx))
+                    if (Game.GetMgr(out EncoreAudioMgrComp audioLose2))
                     {
-                        audioxx.TryPlay("fx_lose_1", true, 1f, 1f);
+                        audioLose2.TryPlay("fx_lose_1", true, 1f, 1f);
                     }
                     SDK_VibrationMgrComp.Shake(SDK_VibrationMgrComp.EHapticTypes.Failure);
 
@@ -485,9 +485,9 @@ namespace ETModel.Encore
                     if (isToWin)
                     {
                         Game.SingletonMgrComp.LevelPassPlus();
-                        if (Game.GetMgr(out EncoreAudioMgrComp audioxxx))
+                        if (Game.GetMgr(out EncoreAudioMgrComp audioWin))
                         {
-                            audioxxx.TryPlay("fx_win", true, 1f, 1f);
+                            audioWin.TryPlay("fx_win", true, 1f, 1f);
                         }
 
                         if (Game.GetMgr(out SDK_FaceBookComponent fbWin))
@@ -514,9 +514,9 @@ namespace ETModel.Encore
                     }
                     else
                     {
-                        if (Game.GetMgr(out EncoreAudioMgrComp audioxxxx))
+                        if (Game.GetMgr(out EncoreAudioMgrComp audioScoreShort))
                         {
-                            audioxxxx.TryPlay("fx_lose_1", true, 1f, 1f);
+                            audioScoreShort.TryPlay("fx_lose_1", true, 1f, 1f);
                         }
                         
                         if (Game.GetMgr(out SDK_FaceBookComponent fbWin))
