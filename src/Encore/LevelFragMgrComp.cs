@@ -23,7 +23,7 @@ namespace ETModel.Encore
             ignoredLevels=new List<int>();
             levelFrags = new List<string>();
             levelFragsToRnd=new List<string>();
-            levelFrags2 = new Dictionary<(LevelFragType,string), string>();
+            levelFragsByTypeLevel = new Dictionary<(LevelFragType,string), string>();
             currentlevelFragMainList = new List<(float XPos, LevelFragMain lfm)>();
             currentblockLinkList = new List<BlockMain>();
             toRemove = new Queue<GameObject>();
@@ -44,7 +44,7 @@ namespace ETModel.Encore
               {
                   // The array is sized by the config count and indexed by Id, so Ids must run from
                   // 0 with no gaps.
-                  levelConfigList[item.Id]=(LevelConfig)item;
+                  levelConfigList[item.Id]=item;
               }
             });
 
@@ -143,8 +143,7 @@ namespace ETModel.Encore
             LastLeftPosPointer = LevelTwoPos;
             // On a win the new course starts where the previous finish ended.
             LevelOnePos = LevelTwoPos;
-            var lvCfg = await InstantiateLevel(dt.isCurrentLevelRnd,dt.currentLevel, currentlevelFragMainList, currentblockLinkList);
-            levelCfg = lvCfg;
+            levelCfg = await InstantiateLevel(dt.isCurrentLevelRnd,dt.currentLevel, currentlevelFragMainList, currentblockLinkList);
             LevelTwoPos = LastLeftPosPointer;
             await GenerateEndFrag(true);
             await GenerateBaifenbi();
@@ -266,8 +265,7 @@ namespace ETModel.Encore
 
             LastLeftPosPointer = LevelOnePos;
 
-            var lvCfg = await InstantiateLevel(dt.isCurrentLevelRnd,dt.currentLevel, currentlevelFragMainList, currentblockLinkList);
-            levelCfg = lvCfg;
+            levelCfg = await InstantiateLevel(dt.isCurrentLevelRnd,dt.currentLevel, currentlevelFragMainList, currentblockLinkList);
             LevelTwoPos = LastLeftPosPointer;
             
             await UniTask.DelayFrame(1, PlayerLoopTiming.Update);
@@ -391,8 +389,7 @@ namespace ETModel.Encore
             
             LastLeftPosPointer = Vector3.zero;
             LevelOnePos = LastLeftPosPointer;
-            var lvCfg = await InstantiateLevel(obj.isCurrentLevelRnd,obj.currentLevel, currentlevelFragMainList, currentblockLinkList);
-            levelCfg = lvCfg;
+            levelCfg = await InstantiateLevel(obj.isCurrentLevelRnd,obj.currentLevel, currentlevelFragMainList, currentblockLinkList);
             LevelTwoPos = LastLeftPosPointer;
             await GenerateEndFrag(true);
             // Records the finish piece's width along the course.
@@ -493,7 +490,7 @@ namespace ETModel.Encore
 
         private List<string> levelFrags;
         private List<string> levelFragsToRnd;
-        private Dictionary<(LevelFragType, string), string> levelFrags2;
+        private Dictionary<(LevelFragType, string), string> levelFragsByTypeLevel;
         private LevelConfig[] levelConfigList;
 
         public Transform envParent;
@@ -516,10 +513,10 @@ namespace ETModel.Encore
                 var fileName = tmpArr[tmpArr.Length - 1];
                 var folder = tmpArr[tmpArr.Length - 2];
                 // Drops the first character and the extension, so "f61.prefab" gives "61". This
-                // value is the level part of the levelFrags2 key.
+                // value is the level part of the levelFragsByTypeLevel key.
                 var fragLvl = fileName.Split('.')[0].Remove(0,1);
 
-                // Names starting with "f0" are only reachable through levelFrags2, never as main
+                // Names starting with "f0" are only reachable through levelFragsByTypeLevel, never as main
                 // or random fragments.
                 if (fileName.StartsWith("f")&&!fileName.StartsWith("f0"))
                 {
@@ -541,7 +538,7 @@ namespace ETModel.Encore
                 }
 
                 // Dictionary.Add throws if the same type and level pair appears twice in a label.
-                levelFrags2.Add((type, fragLvl),item.InternalId);
+                levelFragsByTypeLevel.Add((type, fragLvl),item.InternalId);
             }
         }
 
@@ -591,7 +588,7 @@ namespace ETModel.Encore
 	            // LevelFragType, and the pair must match a key that AddLevelFrag stored.
 	            var t = (LevelFragType) Mathf.FloorToInt(int.Parse(tmp[0]));
 	            var lvl = Mathf.FloorToInt(int.Parse(tmp[1]));
-	            if (levelFrags2.TryGetValue((t, lvl.ToString()), out var s))
+	            if (levelFragsByTypeLevel.TryGetValue((t, lvl.ToString()), out var s))
 	            {
 		            return s;
 	            }
