@@ -41,7 +41,7 @@ namespace ETModel.Encore
             fevers = new List<BlockMain>();
             currentAllActiveBlocks = new List<BlockMain>();
             removeCache = new Queue<BlockMain>();
-            Game.delegateMgr.Sub<FollowMove>(this, FollowMovee);
+            Game.delegateMgr.Sub<FollowMove>(this, OnFollowMove);
             Game.delegateMgr.Sub<AllDelegate.GameEnd>(this, OnGameEnd);
             Game.delegateMgr.Sub<AllDelegate.BeforeGameStart>(this, BeforeGameStart);
             Game.delegateMgr.Sub<AllDelegate.GameStartRevive>(this, OnRevive);
@@ -77,17 +77,17 @@ namespace ETModel.Encore
             EncoreMain.instance.TryGetSub<EncoreSub_Fever>(out fever);
         }
 
-        private async UniTaskVoid hs(Misc_PoolCube rb)
+        private async UniTaskVoid ReturnToPoolLater(Misc_PoolCube cube)
         {
             var v = Game.SingletonMgrComp.m_gameCommonConfig.endCollectSpeed;
                 
             // Each bonus cube is returned to the pool after 1/endCollectSpeed seconds; a zero
             // speed gives an infinite delay.
             await UniTask.Delay(System.TimeSpan.FromSeconds(1/v));
-            pool.Return(rb);
+            pool.Return(cube);
         }
 
-        internal static async UniTaskVoid ht(Misc_PoolCube cube, BlockMain bl)
+        internal static async UniTaskVoid LaunchCube(Misc_PoolCube cube, BlockMain bl)
         {
             // Waits until PreLateUpdate so the cube's new position is in place before forces are
             // applied.
@@ -102,7 +102,7 @@ namespace ETModel.Encore
             cube.rb.AddExplosionForce(140 * cube.rb.mass, center, bl.col.bounds.extents.x * 12);
                 
             // The block is destroyed here, inside the inner loop, so only the first cube for each
-            // block passes the item check at line 330.
+            // block passes the item check in OnBite.
             Destroy(bl.gameObject);
         }
 
@@ -140,9 +140,9 @@ namespace ETModel.Encore
                         pos.x + 4.5f + Random.Range(-extent.x / 1.2f, +extent.x / 1.2f),
                         .8f + Random.Range(0.1f, extent.y / 1.8f),
                         item.rb.position.z + Random.Range(-extent.z / 1.2f, +extent.z / 1.2f));
-                    ht(cube, item).Forget();
+                    LaunchCube(cube, item).Forget();
                     
-                    hs(cube).Forget();
+                    ReturnToPoolLater(cube).Forget();
                 }
                 }
 
@@ -152,12 +152,12 @@ namespace ETModel.Encore
 
             UI_ScoreSlider.instance.ShowValue(-1);
 
-            if (Game.GetMgr<LevelFragMgrComp>(out var x))
+            if (Game.GetMgr<LevelFragMgrComp>(out var levelMgr))
             {
                 // Coin count is ceil(n * scoceMult / max(100, scoreNeed)); with n 50, multiplier
                 // 16 and scoreNeed 400 that is 2 coins.
-                var xx =Mathf.CeilToInt((float)n * scoceMult / Mathf.Max(100, x.levelCfg.scoreNeed));
-                for (int i = 0; i < xx; i++)
+                var coinCount =Mathf.CeilToInt((float)n * scoceMult / Mathf.Max(100, levelMgr.levelCfg.scoreNeed));
+                for (int i = 0; i < coinCount; i++)
                 {
                     UISub_Rock rock = Game.uiMgr.Get("UI_Money").GetSub<UISub_Rock>();
                     var pos2 = new Vector3(
@@ -204,7 +204,7 @@ namespace ETModel.Encore
             AllDelegate.LevelChangeCompTier?.Invoke(new AllDelegate.Level_ChangeCompTier(){compTier = Game.SingletonMgrComp.currentLevelDt.compTier});
         }
 
-        private void FollowMovee(FollowMove obj)
+        private void OnFollowMove(FollowMove obj)
         {
             this.Core(obj.minTran, obj.maxTran);
 
