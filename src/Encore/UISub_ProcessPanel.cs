@@ -134,11 +134,11 @@ namespace ETModel.Encore
             removeAdsBtn.GetComponent<IAPButton>().onPurchaseFailed.AddListener(OnPurchaseFailed);
         }
 
-        private async void OnPurchaseFailed(Product arg0, PurchaseFailureReason arg1)
+        private async void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
         {
             await UniTask.DelayFrame(20);
 
-            switch (arg1)
+            switch (reason)
             {
                 case PurchaseFailureReason.UserCancelled:
                     return;
@@ -402,7 +402,7 @@ namespace ETModel.Encore
                         if(localResult > 20)
                         {
                             anim.SetInteger("State", -1);
-                            jl();
+                            ShowReviveBtnLater();
                             slideText.fontSize = 18;
                             title_msg.text = localMgr.GetByKey(4);
                             title_Text.text = localMgr.GetByKey(3);
@@ -420,7 +420,7 @@ namespace ETModel.Encore
                     if(isSuccess)
                     {
                         anim.SetInteger("State", -1);
-                        jl();
+                        ShowReviveBtnLater();
                         slideText.fontSize = 18;
                         title_msg.text = localMgr.GetByKey(4);
                         title_Text.text = localMgr.GetByKey(3);
@@ -429,7 +429,7 @@ namespace ETModel.Encore
                     else
                     {
                         anim.SetInteger("State", -2);
-                        jl();
+                        ShowReviveBtnLater();
                         slideText.fontSize = 30;
                         title_msg.text = localMgr.GetByKey(4);
                         title_Text.text = localMgr.GetByKey(3);
@@ -465,7 +465,7 @@ namespace ETModel.Encore
             reviveText.text = localMgr.GetByKey(11);
         }
 
-        private async void jl()
+        private async void ShowReviveBtnLater()
         {
             await UniTask.Delay(1100);
             reviveBtnAnim.SetTrigger("Show");
