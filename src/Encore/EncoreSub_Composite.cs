@@ -74,7 +74,7 @@ namespace ETModel.Encore {
 				}
 			}
 			compBlockList.Clear();
-			c = null;
+			lastHidden = null;
 			counter = 0;
 			// Reactivation waits a few frames after a new game starts.
 			await UniTask.DelayFrame(3);
@@ -128,7 +128,7 @@ namespace ETModel.Encore {
 							}
 							break;
 						case EBlockType.C吃:
-							ih(block);
+							Absorb(block);
 							break;
 						default:
 							break;
@@ -143,7 +143,7 @@ namespace ETModel.Encore {
 		}
 		float audioTimer = 0;
 		EncoreAudioMgrComp audioMgr;
-		async void ih(BlockMain block) {
+		async void Absorb(BlockMain block) {
 			// The flag is set before the null checks, so a block missing parts is skipped for
 			// good.
 			if(block.isComposited) {
@@ -194,13 +194,13 @@ namespace ETModel.Encore {
 			if(compBlockList.Count > 250 + counter) {
 
 				if(counter == 0) {
-					c = compBlockList.First;
+					lastHidden = compBlockList.First;
 				} else {
-					if(c != null)
-						c = c.Next;
+					if(lastHidden != null)
+						lastHidden = lastHidden.Next;
 				}
 				counter++;
-				c.Value?.gameObject?.SetActive(false);
+				lastHidden.Value?.gameObject?.SetActive(false);
 			}
 			compBlockList.AddLast(block);
 			// Removed without destroying, since the block now belongs to the player group.
@@ -212,7 +212,7 @@ namespace ETModel.Encore {
 			_eatScore = _eatScore ?? GetComponent<EncoreSub_EatScore>();
 			_eatScore.Show();
 		}
-		LinkedListNode<BlockMain> c = null;
+		LinkedListNode<BlockMain> lastHidden = null;
 		int counter = 0;
 
 		EncoreSub_EatScore _eatScore;
