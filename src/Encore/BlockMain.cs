@@ -9,7 +9,7 @@ using Timer = System.Timers.Timer;
 namespace ETModel.Encore
 {
     /// <summary>
-    /// Runs in edit mode too, so Start, Func2 and OnDestroy check Application.isPlaying before
+    /// Runs in edit mode too, so Start, ApplyTypeByTier and OnDestroy check Application.isPlaying before
     /// touching materials, subscriptions or other objects.
     /// </summary>
     [ExecuteInEditMode]
@@ -57,7 +57,7 @@ namespace ETModel.Encore
         {
             // Normalises the type before gravity is set up: a plain or C吃 block of tier 4 or more
             // becomes B变色, lower tiers become C吃.
-            Func2();
+            ApplyTypeByTier();
 
             if (Application.isPlaying && InitNoGravity)
             {
@@ -81,14 +81,14 @@ namespace ETModel.Encore
             isOnFever = true;
             gameObject.layer = EncoreMain.instance.feverlayer;
             // A block that was not already C吃 is raised to tier 3 before being recast as C吃, so
-            // Func2 keeps it C吃 (tier below 4).
+            // ApplyTypeByTier keeps it C吃 (tier below 4).
             if (blockType != EBlockType.C吃)
             {
                 this.tier = 3;
             }
 
             blockType = EBlockType.C吃;
-            Func2();
+            ApplyTypeByTier();
 
             // Kinematic with zeroed velocities so LateUpdate can move the transform directly
             // without physics fighting it.
@@ -162,7 +162,7 @@ namespace ETModel.Encore
                 Destroy(origin.gameObject);
         }
 
-        void Func2()
+        void ApplyTypeByTier()
         {
             if (!Application.isPlaying)
                 return;
