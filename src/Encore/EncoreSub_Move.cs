@@ -102,11 +102,11 @@ namespace ETModel.Encore
             targetV = Vector3.zero;
             isFever = true;
             // The camera speed before the fever is saved and put back when the fever ends.
-            pre = j镜头速度;
+            camSpeedBeforeFever = j镜头速度;
             J镜头Modifier = 2f;
         }
 
-        private float pre;
+        private float camSpeedBeforeFever;
         
         private void OnFeverEnd()
         {
@@ -115,7 +115,7 @@ namespace ETModel.Encore
             isFever = false;
             targetV = Vector3.zero;
             rb.velocity = Vector3.zero;
-            j镜头速度 = pre;
+            j镜头速度 = camSpeedBeforeFever;
             // After a fever the ball stays invincible for 1.2 seconds.
             encoreMain.TryGetSub<EncoreSub_Wudi>(out var wudiSub);
             if (wudiSub)
@@ -164,10 +164,10 @@ namespace ETModel.Encore
             rb.velocity = Vector3.zero;
             targetV = Vector3.zero;
 
-            if (Game.GetMgr<LevelFragMgrComp>(out var x))
+            if (Game.GetMgr<LevelFragMgrComp>(out var levelMgr))
             {
-                rb.MovePosition(x.LevelOnePosPlus);
-                transform.position = x.LevelOnePosPlus;
+                rb.MovePosition(levelMgr.LevelOnePosPlus);
+                transform.position = levelMgr.LevelOnePosPlus;
             }
 
             await UniTask.Yield();
@@ -188,7 +188,7 @@ namespace ETModel.Encore
             targetV = Vector3.zero;
             // Because of the early return above, lastIsWin is always true here, so the clamp
             // always runs.
-            if (obj.lastIsWin || !Game.GetMgr<LevelFragMgrComp>(out var x))
+            if (obj.lastIsWin || !Game.GetMgr<LevelFragMgrComp>(out var levelMgr))
             {
                 var roadWidth = Game.SingletonMgrComp.m_gameCommonConfig.roadWidth;
                 // The ball is pulled back to 1.5 units inside the road edge; for a road 10 wide
@@ -210,9 +210,9 @@ namespace ETModel.Encore
             rb.isKinematic = true;
             rb.velocity = Vector3.zero;
             targetV = Vector3.zero;
-            if (Game.GetMgr<LevelFragMgrComp>(out var x))
+            if (Game.GetMgr<LevelFragMgrComp>(out var levelMgr))
             {
-                rb.MovePosition(x.LevelOnePosPlus);
+                rb.MovePosition(levelMgr.LevelOnePosPlus);
             }
         }
 
