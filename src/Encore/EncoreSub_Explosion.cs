@@ -64,19 +64,19 @@ namespace ETModel.Encore
             // and z, then blown outward from just below the ball's centre.
             for (int i = 0; i < 50; i++)
             {
-                var x = cubePool.Rent();
-                x.OnBefore();
-                x.SetMat(EncoreMain.instance.skinMeshMat);
+                var cube = cubePool.Rent();
+                cube.OnBefore();
+                cube.SetMat(EncoreMain.instance.skinMeshMat);
                 var b = encoreMain.sphereCol.bounds.extents;
-                x.transform.position =
+                cube.transform.position =
                     encoreMain.rb.position + new Vector3(UnityEngine.Random.Range(-b.x / 1.2f, b.x / 1.2f),
                         UnityEngine.Random.Range(-b.y / 3, b.y / 3),
                         UnityEngine.Random.Range(-b.z / 1.2f, b.z / 1.2f));
 
                 // The force is multiplied by each cube's mass, so every cube gets the same speed
                 // change whatever its mass.
-                x.rb.AddExplosionForce(350f * x.rb.mass, encoreMain.rb.position + Vector3.down * 0.5f, b.x * 5);
-                IEsolabel(x);
+                cube.rb.AddExplosionForce(350f * cube.rb.mass, encoreMain.rb.position + Vector3.down * 0.5f, b.x * 5);
+                ReturnToPoolLater(cube);
             }
         }
 
@@ -84,10 +84,10 @@ namespace ETModel.Encore
         /// Each cube goes back to the pool after 3.5 seconds, so this needs no awaiting by the
         /// caller.
         /// </summary>
-        private async void IEsolabel(Misc_PoolCube rb)
+        private async void ReturnToPoolLater(Misc_PoolCube cube)
         {
             await UniTask.Delay(3500);
-            cubePool.Return(rb);
+            cubePool.Return(cube);
         }
 
         private async UniTask LoseExplosion()
@@ -99,7 +99,7 @@ namespace ETModel.Encore
             explodeTran.gameObject.SetActive(true);
             foreach (var block in explodeTran.GetComponentsInChildren<BlockMain>())
             {
-                IESoLittle(block);
+                BlowAway(block);
             }
             await UniTask.Delay(TimeSpan.FromSeconds(5));
             if (copy != null)
@@ -108,7 +108,7 @@ namespace ETModel.Encore
             }
         }
 
-        private async void IESoLittle(BlockMain block)
+        private async void BlowAway(BlockMain block)
         {
             if (block.rb && block.col)
             {
