@@ -43,12 +43,12 @@ namespace ETModel.Encore
             // only when it has more than three samples.
             if (!obj.lastIsWin)
             {
-                var rr = posQ.ToArray();
-                if (rr.Length > 3)
+                var samples = posQ.ToArray();
+                if (samples.Length > 3)
                 {
-                    if(Game.GetMgr<EnocreRecordDataMgrComp>(out EnocreRecordDataMgrComp c))
+                    if(Game.GetMgr<EnocreRecordDataMgrComp>(out EnocreRecordDataMgrComp recordMgr))
                     {
-                        c.AddRecord(Game.SingletonMgrComp.m_playerDt.showLevel, rr);
+                        recordMgr.AddRecord(Game.SingletonMgrComp.m_playerDt.showLevel, samples);
                     }
                 }
             }
@@ -61,9 +61,9 @@ namespace ETModel.Encore
             }
             // After a loss the run restarts from the level start, so that point is recorded
             // instead of the current body position.
-            if (!obj.lastIsWin && Game.GetMgr(out LevelFragMgrComp a))
+            if (!obj.lastIsWin && Game.GetMgr(out LevelFragMgrComp levelMgr))
             {
-                posQ.AddLast(a.LevelOnePos);
+                posQ.AddLast(levelMgr.LevelOnePos);
 
             }
             else

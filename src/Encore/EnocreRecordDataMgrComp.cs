@@ -15,13 +15,13 @@ namespace ETModel.Encore
         public List<EncoreRecordData> dtArr;
         public List<EncoreSub_RecordMove> recordEncoreArr;
         public int curLevel => Game.SingletonMgrComp.m_playerDt.currentLevel;
-        private UniAsyncObjectPool<EncoreSub_RecordMove> p;
+        private UniAsyncObjectPool<EncoreSub_RecordMove> ghostPool;
         public EnocreRecordDataMgrComp()
         {
             Game.delegateMgr.Sub<AllDelegate.GameEnd>(this, OnGameEnd);
             Game.delegateMgr.Sub<AllDelegate.GameMainMenu>(this, OnMainMenu);
             Game.delegateMgr.Sub<AllDelegate.GameStartNew>(this, OnGameStart);
-            p = new UniAsyncObjectPool<EncoreSub_RecordMove>(facotry, false, Rent, Return);
+            ghostPool = new UniAsyncObjectPool<EncoreSub_RecordMove>(CreateGhost, false, Rent, Return);
             recordEncoreArr = new List<EncoreSub_RecordMove>();
             // A field is always null inside the constructor, so this always creates an empty list.
             dtArr = dtArr ?? new List<EncoreRecordData>();
@@ -41,13 +41,12 @@ namespace ETModel.Encore
             obj.transform.parent.gameObject.SetActive(true);
         }
 
-        private async UniRx.Async.UniTask<EncoreSub_RecordMove> facotry()
+        private async UniRx.Async.UniTask<EncoreSub_RecordMove> CreateGhost()
         {
-            var p1 = UnityEngine.Resources.LoadAsync<UnityEngine.GameObject>("EncoreRecordPrefab");
-            var p2 = await p1.ToTask<UnityEngine.GameObject>();
-            var p3 = Instantiate(p2);
-            var p4 = p3.GetComponentInChildren<EncoreSub_RecordMove>();
-            return p4;
+            var request = UnityEngine.Resources.LoadAsync<UnityEngine.GameObject>("EncoreRecordPrefab");
+            var prefab = await request.ToTask<UnityEngine.GameObject>();
+            var ghost = Instantiate(prefab);
+            return ghost.GetComponentInChildren<EncoreSub_RecordMove>();
         }
 
         private void OnGameEnd(AllDelegate.GameEnd obj)
@@ -68,7 +67,7 @@ namespace ETModel.Encore
                 if (a.pool != null)
                 {
                     a.ReturnSelf();
-                    p.Return(a);
+                    ghostPool.Return(a);
                 }
             }
             recordEncoreArr.Clear();
@@ -82,15 +81,15 @@ namespace ETModel.Encore
             foreach (EncoreSub_RecordMove a in recordEncoreArr)
             {
                 a?.ReturnSelf();
-                p.Return(a);
+                ghostPool.Return(a);
             }
             recordEncoreArr.Clear();
             for (int i = 0; i < dtArr.Count; i++)
             {
                 var dt = dtArr[i];
                 // Rents one at a time in order, so ghost i always matches dtArr[i].
-                var b = await p.RentAsync();
-                b.OnRent(dt, this.p);
+                var b = await ghostPool.RentAsync();
+                b.OnRent(dt, this.ghostPool);
                 recordEncoreArr.Add(b);
             }
 
