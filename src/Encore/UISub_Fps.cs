@@ -19,11 +19,11 @@ namespace ETModel.Encore {
 		public int averageFpsSinceStart {
 			get {
 				if (fpsList.Count > 30) {
-					float sss = 0;
+					float sum = 0;
 					foreach(var a in fpsList) {
-						sss += a;
+						sum += a;
 					}
-					return Mathf.FloorToInt(sss/fpsList.Count);
+					return Mathf.FloorToInt(sum/fpsList.Count);
 				}
 				return -1;
 			}
@@ -34,13 +34,13 @@ namespace ETModel.Encore {
 		/// </summary>
 		public int lastFps(int count,int defaultV = 40) {
 			if (fpsList.Count > count) {
-				float sss = 0;
+				float sum = 0;
 				var item = fpsList.Last;
 				for (int _i =count;_i>0;_i--) {
-					sss += item.Value;
+					sum += item.Value;
 					item = item.Previous;
 				}
-				return Mathf.FloorToInt(sss / count);
+				return Mathf.FloorToInt(sum / count);
 			}
 			return defaultV;
 		}
@@ -110,9 +110,9 @@ namespace ETModel.Encore {
 				// it is positive.
 				if (setFPsCounter > 5) {
 					setFPsCounter = 0;
-					var ff = lastFps(5,-1);
-					if (ff > 0) {
-						Game.delegateMgr?.Fire((this, ff));
+					var recentAverage = lastFps(5,-1);
+					if (recentAverage > 0) {
+						Game.delegateMgr?.Fire((this, recentAverage));
 					}
 				}
 			}

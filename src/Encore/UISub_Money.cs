@@ -42,12 +42,12 @@ namespace ETModel.Encore {
 
 		public void NewWorldImageAnimation(Vector3 worldpos) {
 			// Target of the flying coin, in canvas-local coordinates.
-			RectTransformUtility.ScreenPointToLocalPointInRectangle(can.transform as RectTransform, target.position, can.worldCamera, out var pos2);
-			Log.Test($"{target.position} :  : {pos2}");
-			var pos1 = RectTransformUtility.WorldToScreenPoint(cam, worldpos);
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(can.transform as RectTransform, target.position, can.worldCamera, out var targetPos);
+			Log.Test($"{target.position} :  : {targetPos}");
+			var screenPos = RectTransformUtility.WorldToScreenPoint(cam, worldpos);
 			// The coin flies only when the world point maps onto the canvas rectangle.
-			if (RectTransformUtility.ScreenPointToLocalPointInRectangle(can.transform as RectTransform, pos1, can.worldCamera, out var pos3)) {
-				pool.Rent().DoAnimation(pos3, pos2, pool);
+			if (RectTransformUtility.ScreenPointToLocalPointInRectangle(can.transform as RectTransform, screenPos, can.worldCamera, out var startPos)) {
+				pool.Rent().DoAnimation(startPos, targetPos, pool);
 			}
 		}
 

@@ -88,21 +88,21 @@ namespace ETModel.Encore
 
         public void NewWorldImageAnimation(Vector3 worldpos)
         {
-            Vector3 startpoint;
+            Vector3 targetPoint;
             // The counter's on-screen position is the default flight end point. A present
             // EndPointVFX overrides it with its gold target.
-            RectTransformUtility.ScreenPointToWorldPointInRectangle(can.transform as RectTransform, target.position, can.worldCamera, out startpoint);
+            RectTransformUtility.ScreenPointToWorldPointInRectangle(can.transform as RectTransform, target.position, can.worldCamera, out targetPoint);
 
             var ep = EndPointVFX.instance;
             if(ep)
             {
-                startpoint = ep.goldtarget.position;
+                targetPoint = ep.goldtarget.position;
             }
 
             var rock = pool.Rent();
             rock.OnBefore();
             rock.SetMat(ColorSet.instance.gold);
-            rock.DoAnimation(worldpos, startpoint, pool).Forget();
+            rock.DoAnimation(worldpos, targetPoint, pool).Forget();
         }
 
         public override void OnShowing()

@@ -29,7 +29,7 @@ namespace ETModel.Encore
             isGravity = true;
 
             transform.position = worldpos;
-            Jetui(this);
+            Launch(this);
 
 
             await UniTask.Delay(Random.Range(700, 740));
@@ -84,8 +84,8 @@ namespace ETModel.Encore
         {
             timer += rnd2 * Time.deltaTime;
             // Scale grows with the root of timer, starting from rnd*(0.2+root(1)) at timer 1.
-            var ss = rnd * (0.2f + MathfHelper.Root(timer, 2f));
-            this.transform.localScale = baseScale * ss;
+            var scale = rnd * (0.2f + MathfHelper.Root(timer, 2f));
+            this.transform.localScale = baseScale * scale;
         }
 
         private void FixedUpdate()
@@ -101,7 +101,7 @@ namespace ETModel.Encore
         /// <summary>
         /// 炸出来的rb的动画
         /// </summary>
-        async void Jetui(UI_Rock cube)
+        async void Launch(UI_Rock cube)
         {
             // Waits one frame so the position set just before this call takes effect before the
             // forces are applied.
