@@ -31,8 +31,8 @@ namespace ETModel.Encore {
 		/// Every case uses an angle of 0, so each assigns the identity rotation whatever the axis
 		/// remap.
 		/// </summary>
-		public static void ChangeRotation(Transform tran, Vector3 axis, EAxis temp) {
-			switch(temp) {
+		public static void ChangeRotation(Transform tran, Vector3 axis, EAxis axisOrder) {
+			switch(axisOrder) {
 				case EAxis.XYZ:
 					tran.localRotation = Quaternion.AngleAxis(0f, axis);
 					break;

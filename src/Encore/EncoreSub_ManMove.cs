@@ -119,7 +119,7 @@ namespace ETModel.Encore
             player.transform.localRotation = Quaternion.Euler(new Vector3(tempRotate.eulerAngles.x,tempRotate.eulerAngles.y + 90f, tempRotate.z));
             animSpeed = Mathf.Lerp(animSpeed, targetSpeed.magnitude, 10f * Time.deltaTime);
             // If there is no move component, 8 is used as the top speed for scaling the animation.
-            var z_ = move == null
+            var topSpeed = move == null
                 ? 8
                 : move.z最大速度;
             if (Game.SingletonMgrComp.IsInGaming)
@@ -129,7 +129,7 @@ namespace ETModel.Encore
                     // Below 0.1 the runner stands still; otherwise the speed starts at 0.5 and
                     // rises with the square root of speed over top speed, times 3.
                     playerAnim.SetFloat("Speed",
-                        animSpeed < 0.1f ? 0 : 0.5f + MathfHelper.Root(Mathf.Abs(animSpeed) * 3 / z_, 2f));
+                        animSpeed < 0.1f ? 0 : 0.5f + MathfHelper.Root(Mathf.Abs(animSpeed) * 3 / topSpeed, 2f));
                 }
             }
             else

@@ -20,10 +20,10 @@ namespace ETModel.Encore
             /// Only the shadow distance and render scale reach the pipeline asset. The cascade and
             /// MSAA fields are never applied.
             /// </summary>
-            public void Set(LightweightRenderPipelineAsset ass)
+            public void Set(LightweightRenderPipelineAsset pipelineAsset)
             {
-                ass.shadowDistance = shadowDistance;
-                ass.renderScale = renderScale;
+                pipelineAsset.shadowDistance = shadowDistance;
+                pipelineAsset.renderScale = renderScale;
             }
         }
 
@@ -37,12 +37,12 @@ namespace ETModel.Encore
         LightweightRenderPipelineAsset asset => GraphicsSettings.renderPipelineAsset as LightweightRenderPipelineAsset;
 
         LwrpSettings st = null;
-        private static Vector2 sc;
+        private static Vector2 screenSize;
 
         void Start()
         {
             // Records the screen size at startup.
-            sc = new Vector2(Screen.width, Screen.height);
+            screenSize = new Vector2(Screen.width, Screen.height);
             st = new LwrpSettings();
             var fps = PlayerPrefs.GetInt("Fps", 45);
             // A negative stored value falls back to the default of 45.

@@ -31,8 +31,7 @@ namespace ETModel.Encore
         {
             if (!Application.isPlaying)
             {
-                var sv = slider.value;
-                SliderColor(sv);
+                SliderColor(slider.value);
             }
         }
 

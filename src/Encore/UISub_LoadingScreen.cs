@@ -47,7 +47,7 @@ namespace ETModel.Encore
 		public void Start() {
 			AllDelegate.OnGameManu += OnMainMenu;
 			loadingText.text = "Loading";
-			indd = 5;
+			shiftCount = 5;
 			timer = 1f;
 			Game.delegateMgr.Sub<AllDelegate.Level_LoseGenerate>(this,OnEvent);
 		}
@@ -109,7 +109,7 @@ namespace ETModel.Encore
 			return list;
 		}
 
-		int indd;
+		int shiftCount;
 		float timer = 1f;
 		public List<Image> imgs;
 		void Update() {
@@ -118,16 +118,16 @@ namespace ETModel.Encore
 			// random sprite enters imgs[0], and the timer starts at -0.2 so that step waits 0.25
 			// s.
 			if (timer > 0.05f ) {
-				indd++;
+				shiftCount++;
 				timer = 0;
 				imgs[4].sprite = imgs[3].sprite;
 				imgs[3].sprite = imgs[2].sprite;
 				imgs[2].sprite = imgs[1].sprite;
 				imgs[1].sprite = imgs[0].sprite;
 				var rInd = Random.Range(0, emojisAll.Length);
-				if (indd > 4) {
+				if (shiftCount > 4) {
 					timer = -0.2f;
-					indd = 0;
+					shiftCount = 0;
 					imgs[0].sprite = emojisAll[rInd];
 				}
 			}

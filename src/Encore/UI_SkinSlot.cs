@@ -80,10 +80,10 @@ namespace ETModel.Encore
             {
                 var old = Game.uiMgr.Get(UIType.UI_Skin).GetSub<UISub_Skin>().slots[skinMgr.dance.clicked];
 
-                var temp = skinMgr.dance.clicked;
+                var oldClicked = skinMgr.dance.clicked;
 
                 skinMgr.dance.clicked = index;
-                old.Init(type, temp);
+                old.Init(type, oldClicked);
             }
 
 
@@ -95,9 +95,9 @@ namespace ETModel.Encore
                 if (isUnlocked)
                 {
                     var oldslot = Game.uiMgr.Get(UIType.UI_Skin).GetSub<UISub_Skin>().slots[skinMgr.dance.selected];
-                    var temp = skinMgr.dance.selected;
+                    var oldSelected = skinMgr.dance.selected;
                     skinMgr.SetDanceIndex(index);
-                    oldslot.Init(type, temp);
+                    oldslot.Init(type, oldSelected);
                 }
                 else
                 {

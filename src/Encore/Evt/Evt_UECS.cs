@@ -98,14 +98,14 @@ namespace ETModel.Encore.Evt
                 return;
             }
 
-            bool condi1 = false;
+            bool tagMatched = false;
             foreach (var tag in tagList)
             {
                 // One matching tag is enough to fire.
-                condi1 |= col.CompareTag(tag);
+                tagMatched |= col.CompareTag(tag);
             }
 
-            if (condi1)
+            if (tagMatched)
             {
                 canTriggerCount--;
                 evt?.Invoke(col.gameObject);
@@ -132,13 +132,13 @@ namespace ETModel.Encore.Evt
                 return;
             }
 
-            bool condi1 = false;
+            bool tagMatched = false;
             foreach (var tag in tagList)
             {
-                condi1 |= col.gameObject.CompareTag(tag);
+                tagMatched |= col.gameObject.CompareTag(tag);
             }
 
-            if (condi1)
+            if (tagMatched)
             {
                 canTriggerCount--;
                 evt?.Invoke(col.gameObject);
