@@ -312,23 +312,23 @@ namespace ETModel.Encore
                     direction = new Vector3(direction.x, direction.y, direction.z * Z左右系数);
                 }
 
-                Vector3 temp = direction * h滑动力度;
+                Vector3 dragVelocity = direction * h滑动力度;
                 // The drag speed is capped below top speed, and its forward part is capped so
                 // that, added to the camera speed, it stays under top speed.
-                if (temp.x + j镜头速度 > z最大速度 || temp.magnitude > z最大速度)
+                if (dragVelocity.x + j镜头速度 > z最大速度 || dragVelocity.magnitude > z最大速度)
                 {
-                    if (temp.magnitude > z最大速度)
+                    if (dragVelocity.magnitude > z最大速度)
                     {
-                        temp = temp.normalized * z最大速度 * 0.99f;
+                        dragVelocity = dragVelocity.normalized * z最大速度 * 0.99f;
                     }
 
-                    if (temp.x + j镜头速度 > z最大速度)
+                    if (dragVelocity.x + j镜头速度 > z最大速度)
                     {
-                        temp.x = (z最大速度 - j镜头速度) * 0.99f;
+                        dragVelocity.x = (z最大速度 - j镜头速度) * 0.99f;
                     }
                 }
 
-                targetV = temp;
+                targetV = dragVelocity;
             }
         }
 
