@@ -164,19 +164,19 @@ namespace ETModel.Encore
             // cleared and refilled with count fresh slots, so a count of 0 leaves it empty.
             for (int i = 0; i < slots.Count; i++)
             {
-                var temp = slots[i];
-                if(temp)
+                var slot = slots[i];
+                if(slot)
                 {
-                    pool.Return(temp);
+                    pool.Return(slot);
                 }
             }
             slots.Clear();
 
             for (int i = 0; i < count; i++)
             {
-                var temp = pool.Rent();
-                slots.Add(temp);
-                temp.Init(encoreSkinType, i);
+                var slot = pool.Rent();
+                slots.Add(slot);
+                slot.Init(encoreSkinType, i);
             }
         }
     }
