@@ -62,12 +62,12 @@ namespace ETModel.Encore
                 recordEncoreArr.Clear();
                 return;
             }
-            foreach (EncoreSub_RecordMove a in recordEncoreArr)
+            foreach (EncoreSub_RecordMove ghost in recordEncoreArr)
             {
-                if (a.pool != null)
+                if (ghost.pool != null)
                 {
-                    a.ReturnSelf();
-                    ghostPool.Return(a);
+                    ghost.ReturnSelf();
+                    ghostPool.Return(ghost);
                 }
             }
             recordEncoreArr.Clear();
@@ -78,19 +78,19 @@ namespace ETModel.Encore
             // Waits one frame so other handlers of the same start event run first, including the
             // recorder adding the run that just failed.
             await UniRx.Async.UniTask.Yield();
-            foreach (EncoreSub_RecordMove a in recordEncoreArr)
+            foreach (EncoreSub_RecordMove ghost in recordEncoreArr)
             {
-                a?.ReturnSelf();
-                ghostPool.Return(a);
+                ghost?.ReturnSelf();
+                ghostPool.Return(ghost);
             }
             recordEncoreArr.Clear();
             for (int i = 0; i < dtArr.Count; i++)
             {
                 var dt = dtArr[i];
                 // Rents one at a time in order, so ghost i always matches dtArr[i].
-                var b = await ghostPool.RentAsync();
-                b.OnRent(dt, this.ghostPool);
-                recordEncoreArr.Add(b);
+                var ghost = await ghostPool.RentAsync();
+                ghost.OnRent(dt, this.ghostPool);
+                recordEncoreArr.Add(ghost);
             }
 
         }
