@@ -337,12 +337,12 @@ namespace ETModel.Encore
             }
         }
 
-        Queue<BlockMain> q;
+        Queue<BlockMain> toUnlink;
 
         private void EnableBlock(float xCoord, List<BlockMain> blockLinkList, List<BlockMain> activeBlocks,
             bool removeFromList)
         {
-            q = q ?? new Queue<BlockMain>();
+            toUnlink = toUnlink ?? new Queue<BlockMain>();
 
             var cfg = Game.SingletonMgrComp.m_gameCommonConfig;
             foreach (var bl in blockLinkList)
@@ -356,19 +356,19 @@ namespace ETModel.Encore
                         bl.gameObject.SetActive(true);
                         activeBlocks.Add(bl);
                         if (removeFromList)
-                            q.Enqueue(bl);
+                            toUnlink.Enqueue(bl);
                     }
                     else
                     {
-                        q.Enqueue(bl);
+                        toUnlink.Enqueue(bl);
                     }
                 }
             }
 
             // Activated blocks leave the link list so each one is added to the active list only
             // once.
-            while (q.Count > 0)
-                blockLinkList.Remove(q.Dequeue());
+            while (toUnlink.Count > 0)
+                blockLinkList.Remove(toUnlink.Dequeue());
         }
     }
 }
