@@ -54,15 +54,15 @@ namespace ETModel.Encore
             }
         }
 
-        internal static async void PlayThrowSound(int counter2)
+        internal static async void PlayThrowSound(int step)
         {
             await UniRx.Async.UniTask.Delay(600);
-            EncoreAudioMgrComp a;
-            if (Game.GetMgr(out a))
+            EncoreAudioMgrComp audioMgr;
+            if (Game.GetMgr(out audioMgr))
             {
-                // Volume grows by 0.15 per step from 0.4, so a counter2 of 4 gives 1.0.
-                float v = 0.4f + (counter2 * 0.15f);
-                a.TryPlay("fx_oy3", true, v, 0.5f);
+                // Volume grows by 0.15 per step from 0.4, so a step of 4 gives 1.0.
+                float v = 0.4f + (step * 0.15f);
+                audioMgr.TryPlay("fx_oy3", true, v, 0.5f);
             }
 
             SDK_VibrationMgrComp.Shake(SDK_VibrationMgrComp.EHapticTypes.MediumImpact);
