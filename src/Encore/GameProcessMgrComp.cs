@@ -519,9 +519,9 @@ namespace ETModel.Encore
                             audioScoreShort.TryPlay("fx_lose_1", true, 1f, 1f);
                         }
                         
-                        if (Game.GetMgr(out SDK_FaceBookComponent fbWin))
+                        if (Game.GetMgr(out SDK_FaceBookComponent fbScoreShort))
                         {
-                            fbWin.LogAppEvent("fb_mobile_level_end", null,
+                            fbScoreShort.LogAppEvent("fb_mobile_level_end", null,
                                 ("fb_lvl_level", Game.SingletonMgrComp.m_playerDt.currentLevel),
                                 ("fb_lvl_showlevel", Game.SingletonMgrComp.m_playerDt.showLevel),
                                 ("fb_end_state", EGameEnd.分数不足失败.ToString()),
