@@ -92,9 +92,8 @@ namespace ETModel.Encore
             }
 
             // The root canvas's sizeDelta is used as its pixel size.
-            var rect = GetTopLevelCanvas().GetComponent<RectTransform>().sizeDelta;
-            var rt = new Rect(Vector2.zero, rect);
-            return rt;
+            var size = GetTopLevelCanvas().GetComponent<RectTransform>().sizeDelta;
+            return new Rect(Vector2.zero, size);
         }
 
         void Update()
