@@ -227,8 +227,8 @@ namespace ETModel.Encore
         public void TryGetSub<T>(out T t) where T : class, IBlockSub
         {
             var type = typeof(T);
-            subDict.TryGetValue(type, out var x);
-            t = x as T;
+            subDict.TryGetValue(type, out var sub);
+            t = sub as T;
         }
     }
 }

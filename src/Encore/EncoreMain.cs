@@ -65,8 +65,8 @@ namespace ETModel.Encore {
 		/// </summary>
 		public void TryGetSub<T>(out T t) where T : class, IEncoreSub {
 			var typeT = typeof(T);
-			subDict.TryGetValue(typeT, out var endT);
-			t = endT as T;
+			subDict.TryGetValue(typeT, out var sub);
+			t = sub as T;
 		}
 
 		[HeaderAttribute("属性")]

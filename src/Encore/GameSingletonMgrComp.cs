@@ -259,8 +259,8 @@ namespace ETModel.Encore
                 #region slider
                 // Fraction of the way between the previous and next tier thresholds, taken after
                 // any tier change. With needs 100 and 300 and exp 200, this gives 0.5.
-                var v1 = (float)(currentLevelDt.exp - compositeDtDict[currentLevelDt.compTier - 1].need) / (float)(compositeDtDict[currentLevelDt.compTier].need - compositeDtDict[currentLevelDt.compTier - 1].need);
-                UISub_Gaming.instance.OnChangeExp(v1);
+                var tierProgress = (float)(currentLevelDt.exp - compositeDtDict[currentLevelDt.compTier - 1].need) / (float)(compositeDtDict[currentLevelDt.compTier].need - compositeDtDict[currentLevelDt.compTier - 1].need);
+                UISub_Gaming.instance.OnChangeExp(tierProgress);
                 #endregion
 
             }

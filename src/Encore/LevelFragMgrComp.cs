@@ -583,11 +583,11 @@ namespace ETModel.Encore
             }
             string ParseFragIndex(string fragIndex)
             {
-	            var tmp = fragIndex.Split('-');
+	            var parts = fragIndex.Split('-');
 	            // The config entry format is "type-level". The type number is cast straight to
 	            // LevelFragType, and the pair must match a key that AddLevelFrag stored.
-	            var t = (LevelFragType) Mathf.FloorToInt(int.Parse(tmp[0]));
-	            var lvl = Mathf.FloorToInt(int.Parse(tmp[1]));
+	            var t = (LevelFragType) Mathf.FloorToInt(int.Parse(parts[0]));
+	            var lvl = Mathf.FloorToInt(int.Parse(parts[1]));
 	            if (levelFragsByTypeLevel.TryGetValue((t, lvl.ToString()), out var s))
 	            {
 		            return s;
