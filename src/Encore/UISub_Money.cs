@@ -36,7 +36,7 @@ namespace ETModel.Encore {
 			cam = Camera.main;
 		}
 		void Start() {
-			can = Game.uiMgr.layersList[3].GetComponent<Canvas>();
+			can = Game.uiMgr.layersList[(int)EWindowLayer.Pop].GetComponent<Canvas>();
 			Game.delegateMgr.Sub<int>(this, OnAdd, "UI_AddMoney");
 		}
 

@@ -64,7 +64,7 @@ namespace ETModel.Encore
         void Start()
         {
             currentScore = 0;
-            can = Game.uiMgr.layersList[3].GetComponent<Canvas>();
+            can = Game.uiMgr.layersList[(int)EWindowLayer.Pop].GetComponent<Canvas>();
             Game.delegateMgr.Sub<int>(this, OnAdd, "UI_AddMoney");
             Game.delegateMgr.SubAcion(this, AfterUnlocked, "AfterSkinMgrunlcoked");
         }
