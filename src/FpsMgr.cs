@@ -45,12 +45,12 @@ namespace ETModel
 		public int averageFpsSinceStart {
 			get {
 				if (fpsList.Count > 30) {
-					float f = 0;
+					float sum = 0;
 					foreach (int item in fpsList) {
-						f += item;
+						sum += item;
 					}
 					// Averages every kept sample and floors it; for example 59, 60 and 61 give 60.
-					return Mathf.FloorToInt(f / fpsList.Count);
+					return Mathf.FloorToInt(sum / fpsList.Count);
 				}
 				return -1;
 			}
@@ -61,14 +61,14 @@ namespace ETModel
 		/// </summary>
 		public int lastFps(int count,int defaultV = 40) {
 			if (fpsList.Count > count) {
-				float f = 0;
+				float sum = 0;
 				var n = fpsList.Last;
 				int remaining = count;
 				while (remaining-- > 0) {
-					f += n.Value;
+					sum += n.Value;
 					n = n.Previous;
 				}
-				return Mathf.FloorToInt(f / count);
+				return Mathf.FloorToInt(sum / count);
 			}
 			return defaultV;
 		}

@@ -552,7 +552,7 @@ namespace ETModel.Encore
             int scoreNeed =0;
             List<BlockMain> blockArr = null;
             
-            string GetRndLevelConfig(LevelFragType t,int percent, int score,Random sRnd)
+            string GetRndFragPath(LevelFragType t,int percent, int score,Random sRnd)
             {
                 // With percent 0 this never returns null, because Next(1,101) is at least 1. With
                 // percent 80 there is roughly a 79% chance of null, and a null ends the fragment
@@ -572,7 +572,7 @@ namespace ETModel.Encore
                 }
             }
             
-            string GetLevelConfig(string[] arr,Random sRnd)
+            string GetFragPath(string[] arr,Random sRnd)
             {
                 // A missing or empty fragment list yields null, which ends the course at that
                 // point.
@@ -702,22 +702,22 @@ namespace ETModel.Encore
                 // so the same values always rebuild the same random course. FloorToInt of a large
                 // power saturates the int, so high indices can share a seed offset.
                 var sRnd=new Random(levelIndex+(Mathf.FloorToInt(Mathf.Pow(Game.SingletonMgrComp.m_gameCommonConfig.curMaxLevel-Game.SingletonMgrComp.levelIgonreCount,levelIndex))));
-                levelPrefabQueue.Enqueue(GetRndLevelConfig(LevelFragType.One,0,50,sRnd));
-                levelPrefabQueue.Enqueue(GetRndLevelConfig(LevelFragType.One,0,50,sRnd));
-                levelPrefabQueue.Enqueue(GetRndLevelConfig(LevelFragType.One,0,50,sRnd));
-                levelPrefabQueue.Enqueue(GetRndLevelConfig(LevelFragType.One,10,50,sRnd));
-                levelPrefabQueue.Enqueue(GetRndLevelConfig(LevelFragType.One,50,50,sRnd));
-                levelPrefabQueue.Enqueue(GetRndLevelConfig(LevelFragType.One,80,50,sRnd));
+                levelPrefabQueue.Enqueue(GetRndFragPath(LevelFragType.One,0,50,sRnd));
+                levelPrefabQueue.Enqueue(GetRndFragPath(LevelFragType.One,0,50,sRnd));
+                levelPrefabQueue.Enqueue(GetRndFragPath(LevelFragType.One,0,50,sRnd));
+                levelPrefabQueue.Enqueue(GetRndFragPath(LevelFragType.One,10,50,sRnd));
+                levelPrefabQueue.Enqueue(GetRndFragPath(LevelFragType.One,50,50,sRnd));
+                levelPrefabQueue.Enqueue(GetRndFragPath(LevelFragType.One,80,50,sRnd));
             }
             else
             {
                 var sRnd=new Random(levelIndex);
-                levelPrefabQueue.Enqueue(GetLevelConfig(lvCfg.fragment_1,sRnd));
-                levelPrefabQueue.Enqueue(GetLevelConfig(lvCfg.fragment_2,sRnd));
-                levelPrefabQueue.Enqueue(GetLevelConfig(lvCfg.fragment_3,sRnd));
-                levelPrefabQueue.Enqueue(GetLevelConfig(lvCfg.fragment_4,sRnd));
-                levelPrefabQueue.Enqueue(GetLevelConfig(lvCfg.fragment_5,sRnd));
-                levelPrefabQueue.Enqueue(GetLevelConfig(lvCfg.fragment_6,sRnd));
+                levelPrefabQueue.Enqueue(GetFragPath(lvCfg.fragment_1,sRnd));
+                levelPrefabQueue.Enqueue(GetFragPath(lvCfg.fragment_2,sRnd));
+                levelPrefabQueue.Enqueue(GetFragPath(lvCfg.fragment_3,sRnd));
+                levelPrefabQueue.Enqueue(GetFragPath(lvCfg.fragment_4,sRnd));
+                levelPrefabQueue.Enqueue(GetFragPath(lvCfg.fragment_5,sRnd));
+                levelPrefabQueue.Enqueue(GetFragPath(lvCfg.fragment_6,sRnd));
             }
 
             // blockArr is assigned here, before the first Gen or Load call. The local functions
