@@ -44,7 +44,7 @@ namespace ETModel
             }
         }
 
-        private int pre;
+        private int savedIndex;
         public Dictionary<string, Tween> tweenDict;
         public void AddObjectColorPair()
         {
@@ -199,12 +199,12 @@ namespace ETModel
             {
                 // Stores the current palette so Change(false) can restore it; the last palette in
                 // the list is used as the override.
-                pre = objectColorIndex;
+                savedIndex = objectColorIndex;
                 objectColorIndex = objectColors.Count - 1;
             }
             else
             {
-                objectColorIndex = pre;
+                objectColorIndex = savedIndex;
             }
 
             SetHueCore();
@@ -280,14 +280,14 @@ namespace ETModel
 
             DoColor(ground, "_BaseColor", item.groundColor, duration);
             DoColor(canEat, "_BaseColor", item.canEatColor, duration);
-            var junkcolor = item.playerColor;
-            junkcolor.a = 0.7f;
+            var blockedColor = item.playerColor;
+            blockedColor.a = 0.7f;
             // Blocked colour is the player colour darkened by 0.1 per channel at 70% alpha; e.g.
             // (0.5,0.6,0.7) gives (0.4,0.5,0.6,0.7).
-            junkcolor.r -= 0.1f;
-            junkcolor.g -= 0.1f;
-            junkcolor.b -= 0.1f;
-            DoColor(playerBlocked, "_MainColor", junkcolor, duration);
+            blockedColor.r -= 0.1f;
+            blockedColor.g -= 0.1f;
+            blockedColor.b -= 0.1f;
+            DoColor(playerBlocked, "_MainColor", blockedColor, duration);
 
             var ground2 = item.groundColor;
             // Channels are not clamped, so values above 1 or below 0 are passed to the shader as
@@ -304,13 +304,13 @@ namespace ETModel
             DoColor(end, "_Dark", ground2, duration);
             DoColor(start, "_Color", ground2, duration);
 
-            var item2 = objectColors[objectColorIndex].envColor;
-            DoColor(building, "_BaseColor", item2.building, duration);
-            DoColor(skyBox, "_DarkEdge", item2.darkEdge, duration);
-            DoColor(skyBox, "_Dark", item2.dark, duration);
+            var envColor = objectColors[objectColorIndex].envColor;
+            DoColor(building, "_BaseColor", envColor.building, duration);
+            DoColor(skyBox, "_DarkEdge", envColor.darkEdge, duration);
+            DoColor(skyBox, "_Dark", envColor.dark, duration);
 
-            DoColor(skyBox, "_Light", item2.light, duration);
-            DoColor(skyBox, "_LightEdge", item2.lightEdge, duration);
+            DoColor(skyBox, "_Light", envColor.light, duration);
+            DoColor(skyBox, "_LightEdge", envColor.lightEdge, duration);
             SetEnvFog();
 
         }

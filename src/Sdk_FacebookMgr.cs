@@ -28,7 +28,7 @@ namespace ETModel
             mgr.onLogAppEvent -= OnLogAppEvent;
         }
 
-        void OnLogAppEvent(string arg1, float? arg2, Dictionary<string, object> arg3)
+        void OnLogAppEvent(string logEvent, float? valueToSum, Dictionary<string, object> parameters)
         {
             "Todo".Test();
         }
